@@ -1,0 +1,192 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using MysticLight_Standalone.Helper;
+
+namespace MysticLight_Standalone
+{
+    /// <summary>
+    /// ModePage1.xaml 的互動邏輯
+    /// </summary>
+    public partial class ModePage1 : UserControl,IModePage
+    {
+        public StaticLEDSetting StaticsettingWindow;
+        public LEDBarLibrary.LEDBarMsg.Mode CurrentMode;
+        public event EventHandler CheckcurrentMode;
+        public ModePage1()
+        {
+            InitializeComponent();
+            // RadioButton marks MouseLeftButtonDown as handled, so this handler is registered with
+            // handledEventsToo set to true. Static has no Checked handler and is reported from
+            // here, which also reopens its window on a repeat click.
+            rbtnStatic.AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(Static_Setting), true);
+            AddLedModeCheckedEvent();
+        }
+
+        /// <summary>
+        /// This only moves the buttons and never raises CheckcurrentMode.
+        /// </summary>
+        public void SelectMode(LEDBarLibrary.LEDBarMsg.Mode Selected)
+        {
+            UpdateUI(Selected);
+        }
+
+        private void Static_Setting(object sender, MouseButtonEventArgs e)
+        {
+            rbtnStatic.IsChecked = true;
+            rbtnStatic.IsEnabled = false;
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Static);
+            // The settings window is created once and reused; each click shows the same instance
+            // again.
+            if (StaticsettingWindow == null)
+            {
+                StaticsettingWindow = new StaticLEDSetting();
+                StaticsettingWindow.ShowWindow();
+            }
+            else
+            {
+                StaticsettingWindow.ShowWindow();
+            }
+        }
+
+        private void RbGradientColor_Checked(object sender, RoutedEventArgs e)
+        {
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Gradient);
+        }
+
+        private void RbtnMarquee_Checked(object sender, RoutedEventArgs e)
+        {
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Marquee);
+        }
+
+        private void RbtnLighting_Checked(object sender, RoutedEventArgs e)
+        {
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Lighting);
+        }
+
+        private void RbtnMeteor_Checked(object sender, RoutedEventArgs e)
+        {
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Meteor);
+        }
+
+        private void RbtnRandom_Checked(object sender, RoutedEventArgs e)
+        {
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Random);
+        }
+
+        private void RbtnRainbow_Checked(object sender, RoutedEventArgs e)
+        {
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Rainbow);
+        }
+
+        private void RbtnBreathing_Checked(object sender, RoutedEventArgs e)
+        {
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Breathing);
+        }
+
+        private void RbtnAudio_Checked(object sender, RoutedEventArgs e)
+        {
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Audio);
+        }
+
+        private void UpdateUI(LEDBarLibrary.LEDBarMsg.Mode mode)
+        {
+            // Handlers are detached while buttons are set from code, so a mode pushed in through
+            // SelectMode is not reported back through CheckcurrentMode.
+            RemoveLedModeCheckedEvent();
+
+            switch (mode)
+            {
+                case  LEDBarLibrary.LEDBarMsg.Mode.Audio:
+                    rbtnAudio.IsChecked = true;
+                    break;
+
+                case  LEDBarLibrary.LEDBarMsg.Mode.Breathing:
+                    rbtnBreathing.IsChecked = true;
+                    break;
+
+                case LEDBarLibrary.LEDBarMsg.Mode.Static:
+                    rbtnStatic.IsChecked = true;
+                    break;
+                
+                case LEDBarLibrary.LEDBarMsg.Mode.Random:
+                    rbtnRandom.IsChecked = true;
+                    break;
+
+                case LEDBarLibrary.LEDBarMsg.Mode.Rainbow:
+                    rbtnRainbow.IsChecked = true;
+                    break;
+
+                case LEDBarLibrary.LEDBarMsg.Mode.Meteor:
+                    rbtnMeteor.IsChecked = true;
+                    break;
+
+                case LEDBarLibrary.LEDBarMsg.Mode.Lighting:
+                    rbtnLightning.IsChecked = true;
+                    break;
+
+                case LEDBarLibrary.LEDBarMsg.Mode.Marquee:
+                    rbtnMarquee.IsChecked = true;
+                    break;
+                case LEDBarLibrary.LEDBarMsg.Mode.Gradient:
+                    rbtnGradient.IsChecked = true;
+                    break;
+                // A mode with no button on this page leaves every button here unchecked.
+                default:
+                    rbtnStatic.IsChecked = false;
+                    rbtnAudio.IsChecked = false;
+                    rbtnBreathing.IsChecked = false;
+                    rbtnStatic.IsChecked = false;
+                    rbtnRandom.IsChecked = false;
+                    rbtnRainbow.IsChecked = false;
+                    rbtnMeteor.IsChecked = false;
+                    rbtnLightning.IsChecked = false;
+                    rbtnMarquee.IsChecked = false;
+                    rbtnGradient.IsChecked = false;
+                    break;
+            }
+
+            AddLedModeCheckedEvent();
+        }
+
+        /// <summary>
+        /// The sender is the boxed mode value, not the page, so subscribers read the chosen mode
+        /// from sender.
+        /// </summary>
+        protected virtual void OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode currentmode)
+        {
+            if (CheckcurrentMode != null)
+                CheckcurrentMode(currentmode, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Must stay paired with RemoveLedModeCheckedEvent, because an unmatched Add subscribes
+        /// twice and reports each choice twice. Static is absent from both lists and reports
+        /// through its mouse handler.
+        /// </summary>
+        private void AddLedModeCheckedEvent()
+        {
+            rbtnAudio.Checked += RbtnAudio_Checked;
+            rbtnBreathing.Checked += RbtnBreathing_Checked;
+            rbtnRainbow.Checked += RbtnRainbow_Checked;
+            rbtnRandom.Checked += RbtnRandom_Checked;
+            rbtnMeteor.Checked += RbtnMeteor_Checked;
+            rbtnLightning.Checked += RbtnLighting_Checked;
+            rbtnMarquee.Checked += RbtnMarquee_Checked;
+            rbtnGradient.Checked += RbGradientColor_Checked;
+        }
+
+        private void RemoveLedModeCheckedEvent()
+        {
+            rbtnAudio.Checked -= RbtnAudio_Checked;
+            rbtnBreathing.Checked -= RbtnBreathing_Checked;
+            rbtnRainbow.Checked -= RbtnRainbow_Checked;
+            rbtnRandom.Checked -= RbtnRandom_Checked;
+            rbtnMeteor.Checked -= RbtnMeteor_Checked;
+            rbtnLightning.Checked -= RbtnLighting_Checked;
+            rbtnMarquee.Checked -= RbtnMarquee_Checked;
+            rbtnGradient.Checked -= RbGradientColor_Checked;
+        }
+    }
+}
