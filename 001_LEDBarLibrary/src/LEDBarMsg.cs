@@ -62,10 +62,44 @@ namespace LEDBarLibrary
 
             Waterfall = 28,
             Pendulum = 29,
+
+            NOISE,
+            MUSIC,
+            BLINK,
+            AUDIOV2,
+            NUTC,
+            RIPPLE,
+            BUBBLE,
+            NUTC_V2,
+            BUBBLE_V2,
+            STREAMER,
+            SUPRACOLOR,
+            WAVE,
+            BREATH_V2,
+            SWEETLIFE,
+            AURARGB,
+            /// <summary>
+            /// Control code: re-initialises the MCU and reapplies the stored mode; maps to
+            /// Mode.None.
+            /// </summary>
+            INIT,
+
+            AUDIO = Audio,
+            BREATH = Breath,
+            GRADIENTCOLOR = GradientColor,
+            COLORMAP = Color,
+            CPUTEMP = CPUTemp,
+            RAINBOW = Ranbow,
+            METEOR = RGB_Meteor_shower,
+            FLASH = Flashing,
+            MCU_S_3ON = S3ModeEnable,
+            MCU_S_3OFF = S3ModeDisable,
+            TURNOFF = LEDBarTurnOff,
+            CHANGELEDNUM = DynamicColorSetting,
         }
 
         /// <summary>
-        /// Effect modes numbered without gaps from 1 to 23. A cast between Mode and CmdType agrees
+        /// Effect modes numbered without gaps from 1 to 38. A cast between Mode and CmdType agrees
         /// only up to 9; from RGB_Marquee on the values differ, for example Mode.WaterDrop is 11
         /// but CmdType.WaterDrop is 17.
         /// </summary>
@@ -97,6 +131,32 @@ namespace LEDBarLibrary
             Bricks = 21,
             Waterfall = 22,
             Pendulum = 23,
+
+            NoiseLight,
+            Music,
+            Blink,
+            AudioV2,
+            NuTC,
+            Ripple,
+            Bubble,
+            NuTC_v2,
+            Bubble_v2,
+            Streamer,
+            SupraColor,
+            Wave,
+            BreathV2,
+            SweetLife,
+            AuroraRGB,
+
+            Static = Color,
+            Breathing = Breath,
+            Gradient = GradientColor,
+            CpuTemp = CPUTemp,
+            Rainbow = Ranbow,
+            Meteor = RGB_Meteor_shower,
+            Lighting = RGB_lightning,
+            Marquee = RGB_Marquee,
+            Flash = Flashing,
         }
 
         /// <summary>
@@ -177,6 +237,51 @@ namespace LEDBarLibrary
                 case CmdType.Pendulum:
                     result = Mode.Pendulum;
                     break;
+                case CmdType.NOISE:
+                    result = Mode.NoiseLight;
+                    break;
+                case CmdType.MUSIC:
+                    result = Mode.Music;
+                    break;
+                case CmdType.BLINK:
+                    result = Mode.Blink;
+                    break;
+                case CmdType.AUDIOV2:
+                    result = Mode.AudioV2;
+                    break;
+                case CmdType.NUTC:
+                    result = Mode.NuTC;
+                    break;
+                case CmdType.RIPPLE:
+                    result = Mode.Ripple;
+                    break;
+                case CmdType.BUBBLE:
+                    result = Mode.Bubble;
+                    break;
+                case CmdType.NUTC_V2:
+                    result = Mode.NuTC_v2;
+                    break;
+                case CmdType.BUBBLE_V2:
+                    result = Mode.Bubble_v2;
+                    break;
+                case CmdType.STREAMER:
+                    result = Mode.Streamer;
+                    break;
+                case CmdType.SUPRACOLOR:
+                    result = Mode.SupraColor;
+                    break;
+                case CmdType.WAVE:
+                    result = Mode.Wave;
+                    break;
+                case CmdType.BREATH_V2:
+                    result = Mode.BreathV2;
+                    break;
+                case CmdType.SWEETLIFE:
+                    result = Mode.SweetLife;
+                    break;
+                case CmdType.AURARGB:
+                    result = Mode.AuroraRGB;
+                    break;
             }
             return result;
         }
@@ -256,6 +361,51 @@ namespace LEDBarLibrary
                     break;
                 case Mode.Pendulum:
                     result = CmdType.Pendulum;
+                    break;
+                case Mode.NoiseLight:
+                    result = CmdType.NOISE;
+                    break;
+                case Mode.Music:
+                    result = CmdType.MUSIC;
+                    break;
+                case Mode.Blink:
+                    result = CmdType.BLINK;
+                    break;
+                case Mode.AudioV2:
+                    result = CmdType.AUDIOV2;
+                    break;
+                case Mode.NuTC:
+                    result = CmdType.NUTC;
+                    break;
+                case Mode.Ripple:
+                    result = CmdType.RIPPLE;
+                    break;
+                case Mode.Bubble:
+                    result = CmdType.BUBBLE;
+                    break;
+                case Mode.NuTC_v2:
+                    result = CmdType.NUTC_V2;
+                    break;
+                case Mode.Bubble_v2:
+                    result = CmdType.BUBBLE_V2;
+                    break;
+                case Mode.Streamer:
+                    result = CmdType.STREAMER;
+                    break;
+                case Mode.SupraColor:
+                    result = CmdType.SUPRACOLOR;
+                    break;
+                case Mode.Wave:
+                    result = CmdType.WAVE;
+                    break;
+                case Mode.BreathV2:
+                    result = CmdType.BREATH_V2;
+                    break;
+                case Mode.SweetLife:
+                    result = CmdType.SWEETLIFE;
+                    break;
+                case Mode.AuroraRGB:
+                    result = CmdType.AURARGB;
                     break;
             }
             return result;

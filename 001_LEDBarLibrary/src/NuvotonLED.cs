@@ -1,0 +1,109 @@
+using PortIO;
+using LEDBarLibrary.Interface;
+
+namespace LEDBarLibrary
+{
+    /// <summary>
+    /// NuvotonLED drives the LED bar through the Nuvoton chip's page/index/data ports, the way
+    /// HDDLEDUtil reaches the drive light. Every register access selects the LED page and closes
+    /// with page 0xFF under LEDMutex.
+    /// </summary>
+    class NuvotonLED : ILED
+    {
+        const short PageAddress = 0xA00;
+        const short IndexAddress = 0xA01;
+        const short DataAddress = 0xA02;
+        const short ClosePage = 0xFF;
+
+        // Bit 0 of the switch-table register is set when the BIOS table drives the LEDs.
+        const byte SwTabIndex = 0xF0;
+        // 0x80 hands the LEDs to software; bit 0 selects the dual-colour bar.
+        const byte ControlIndex = 0xF1;
+        // The effect number; 0xFF turns the LEDs off.
+        const byte ModeIndex = 0xF2;
+        const byte RedIndex = 0xF3;
+        const byte GreenIndex = 0xF4;
+        const byte BlueIndex = 0xF5;
+        const byte S3Index = 0xF6;
+
+        const short SWControl = 0x80;
+        const short DualColor = 0x01;
+        const short LEDOff = 0xFF;
+
+        protected short LEDPage = 0x12;
+        private bool IsDualColor = false;
+
+        public void SetDualColor()
+        {
+            IsDualColor = true;
+        }
+
+        public bool CheckLED_SW_TAB()
+        {
+            return (ReadRegister(SwTabIndex) & 0x01) != 0;
+        }
+
+        public void EnableSWControl()
+        {
+            WriteRegister(ControlIndex, (short)(IsDualColor ? SWControl | DualColor : SWControl));
+        }
+
+        public void SwitchMode(Mode mode)
+        {
+            WriteRegister(ModeIndex, (short)mode);
+        }
+
+        public void SetColor(short r, short g, short b)
+        {
+            WriteRegister(RedIndex, r);
+            WriteRegister(GreenIndex, g);
+            WriteRegister(BlueIndex, b);
+        }
+
+        public void SetS3Mode(bool isEnable)
+        {
+            WriteRegister(S3Index, (short)(isEnable ? 1 : 0));
+        }
+
+        public void LEDoff()
+        {
+            WriteRegister(ModeIndex, LEDOff);
+        }
+
+        protected void WriteRegister(byte index, short value)
+        {
+            try
+            {
+                LEDMutex.Acquire();
+                Inpout.Write(PageAddress, ClosePage);
+                Inpout.Write(PageAddress, LEDPage);
+                Inpout.Write(IndexAddress, index);
+                Inpout.Write(DataAddress, value);
+                Inpout.Write(PageAddress, ClosePage);
+            }
+            finally
+            {
+                LEDMutex.Release();
+            }
+        }
+
+        protected short ReadRegister(byte index)
+        {
+            short value;
+            try
+            {
+                LEDMutex.Acquire();
+                Inpout.Write(PageAddress, ClosePage);
+                Inpout.Write(PageAddress, LEDPage);
+                Inpout.Write(IndexAddress, index);
+                Inpout.Read(DataAddress, out value);
+                Inpout.Write(PageAddress, ClosePage);
+            }
+            finally
+            {
+                LEDMutex.Release();
+            }
+            return value;
+        }
+    }
+}
