@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace MysticLight_Standalone
+{
+    public partial class App : Application
+    {
+    }
+}
