@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using LEDBarLibrary;
+using Interface = LEDBarLibrary.Interface;
 
 
 namespace LEDBarController
@@ -106,6 +107,13 @@ namespace LEDBarController
                     case LEDBarMsg.CmdType.SWEETLIFE:
                     case LEDBarMsg.CmdType.AURARGB:
                     case LEDBarMsg.CmdType.FLASH:
+                    case LEDBarMsg.CmdType.Random:
+                    case LEDBarMsg.CmdType.RGB_lightning:
+                    case LEDBarMsg.CmdType.RGB_Marquee:
+                    case LEDBarMsg.CmdType.Kaleidoscope:
+                    case LEDBarMsg.CmdType.Bricks:
+                    case LEDBarMsg.CmdType.Waterfall:
+                    case LEDBarMsg.CmdType.Pendulum:
                         // Every effect command is mapped to a mode and applied through SetMode,
                         // which stops whatever effect was running first.
                         SetMode(LEDBarMsg.Convert(cmdType));
@@ -395,6 +403,27 @@ namespace LEDBarController
                     break;
                 case LEDBarMsg.Mode.AuroraRGB:
                     LEDUtil.MCULED_Mode(Interface.Mode.SC_AuroraRGB);
+                    break;
+                case LEDBarMsg.Mode.Random:
+                    LEDUtil.MCULED_Mode(Interface.Mode.Random);
+                    break;
+                case LEDBarMsg.Mode.Lighting:
+                    LEDUtil.MCULED_Mode(Interface.Mode.RGB_lightning);
+                    break;
+                case LEDBarMsg.Mode.Marquee:
+                    LEDUtil.MCULED_Mode(Interface.Mode.RGB_Marquee);
+                    break;
+                case LEDBarMsg.Mode.Kaleidoscope:
+                    LEDUtil.MCULED_Mode(Interface.Mode.Kaleidoscope);
+                    break;
+                case LEDBarMsg.Mode.Bricks:
+                    LEDUtil.MCULED_Mode(Interface.Mode.Bricks);
+                    break;
+                case LEDBarMsg.Mode.Waterfall:
+                    LEDUtil.MCULED_Mode(Interface.Mode.Waterfall);
+                    break;
+                case LEDBarMsg.Mode.Pendulum:
+                    LEDUtil.MCULED_Mode(Interface.Mode.Pendulum);
                     break;
                 default:
                     LEDUtil.MCULED_Mode(Interface.Mode.SC_WEI_On);

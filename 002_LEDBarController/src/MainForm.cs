@@ -85,11 +85,13 @@ namespace LEDBarController
 
             VRDetector.OnStartupDetected += new VRDetector.dlg_StartupDetected(VRDetector_OnStartupDetected);
             VRDetector.OnDetected += new VRDetector.dlg_Detected(VRDetector_OnDetected);
+            VRDetector.Start();
 
             MonitorDeviceHelper.RegisterHidNotification(this.Handle);
 
             MonitorDetector.OnStartupDetected += MonitorDetector_OnStartupDetected;
             MonitorDetector.OnDetected += MonitorDetector_OnDetected;
+            MonitorDetector.Start();
         }
 
         /// <summary>
@@ -351,6 +353,7 @@ namespace LEDBarController
             try
             {
                 VRDetector.Dispose();
+                MonitorDetector.Dispose();
                 SystemEvents.PowerModeChanged -= SystemEvents_PowerModeChanged;
                 WtsAPI.WTSUnRegisterSessionNotification(this.Handle);
                 LEDRemoteUtil.Stop();
