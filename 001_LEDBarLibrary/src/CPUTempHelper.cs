@@ -1,6 +1,3 @@
-using PortIO;
-using LEDBarLibrary.Interface;
-
 namespace LEDBarLibrary
 {
     /// <summary>
@@ -9,10 +6,6 @@ namespace LEDBarLibrary
     /// </summary>
     public class CPUTempHelper
     {
-        const short PageAddress = 0xA00;
-        const short IndexAddress = 0xA01;
-        const short DataAddress = 0xA02;
-        const short ClosePage = 0xFF;
         const short TempPage = 0x07;
         const short CommandIndex = 0xF0;
         const short TemperatureIndex = 0xF1;
@@ -25,38 +18,12 @@ namespace LEDBarLibrary
 
         public static bool SendCommand(CMDType cmd)
         {
-            try
-            {
-                LEDMutex.Acquire();
-                return Inpout.Write(PageAddress, ClosePage)
-                    && Inpout.Write(PageAddress, TempPage)
-                    && Inpout.Write(IndexAddress, CommandIndex)
-                    && Inpout.Write(DataAddress, (short)cmd)
-                    && Inpout.Write(PageAddress, ClosePage);
-            }
-            finally
-            {
-                LEDMutex.Release();
-            }
+            return ChipPort.Write(TempPage, CommandIndex, (short)cmd);
         }
 
         public static int ReadCpuTemp()
         {
-            short temp;
-            try
-            {
-                LEDMutex.Acquire();
-                Inpout.Write(PageAddress, ClosePage);
-                Inpout.Write(PageAddress, TempPage);
-                Inpout.Write(IndexAddress, TemperatureIndex);
-                Inpout.Read(DataAddress, out temp);
-                Inpout.Write(PageAddress, ClosePage);
-            }
-            finally
-            {
-                LEDMutex.Release();
-            }
-            return temp;
+            return ChipPort.Read(TempPage, TemperatureIndex);
         }
     }
 }

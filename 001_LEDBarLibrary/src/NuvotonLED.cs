@@ -1,20 +1,12 @@
-using PortIO;
 using LEDBarLibrary.Interface;
 
 namespace LEDBarLibrary
 {
     /// <summary>
-    /// NuvotonLED drives the LED bar through the Nuvoton chip's page/index/data ports, the way
-    /// HDDLEDUtil reaches the drive light. Every register access selects the LED page and closes
-    /// with page 0xFF under LEDMutex.
+    /// NuvotonLED drives the LED bar through the registers of the Nuvoton chip's LED page.
     /// </summary>
     class NuvotonLED : ILED
     {
-        const short PageAddress = 0xA00;
-        const short IndexAddress = 0xA01;
-        const short DataAddress = 0xA02;
-        const short ClosePage = 0xFF;
-
         // Bit 0 of the switch-table register is set when the BIOS table drives the LEDs.
         const byte SwTabIndex = 0xF0;
         // 0x80 hands the LEDs to software; bit 0 selects the dual-colour bar.
@@ -72,38 +64,12 @@ namespace LEDBarLibrary
 
         protected void WriteRegister(byte index, short value)
         {
-            try
-            {
-                LEDMutex.Acquire();
-                Inpout.Write(PageAddress, ClosePage);
-                Inpout.Write(PageAddress, LEDPage);
-                Inpout.Write(IndexAddress, index);
-                Inpout.Write(DataAddress, value);
-                Inpout.Write(PageAddress, ClosePage);
-            }
-            finally
-            {
-                LEDMutex.Release();
-            }
+            ChipPort.Write(LEDPage, index, value);
         }
 
         protected short ReadRegister(byte index)
         {
-            short value;
-            try
-            {
-                LEDMutex.Acquire();
-                Inpout.Write(PageAddress, ClosePage);
-                Inpout.Write(PageAddress, LEDPage);
-                Inpout.Write(IndexAddress, index);
-                Inpout.Read(DataAddress, out value);
-                Inpout.Write(PageAddress, ClosePage);
-            }
-            finally
-            {
-                LEDMutex.Release();
-            }
-            return value;
+            return ChipPort.Read(LEDPage, index);
         }
     }
 }
