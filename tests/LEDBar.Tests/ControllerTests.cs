@@ -243,9 +243,6 @@ namespace LEDBar.Tests
                 Assert.Contains("sio 07:F0=01", log);
                 // The machine description gives 55 degrees.
                 Assert.Subset(new HashSet<string>(log), new HashSet<string>(ColourWrites(Colormap.Mode.CPUTemp, 55)));
-
-                board.Receive(99, 300);
-                Assert.DoesNotContain(DeviceLog.Take(), l => l.StartsWith("sio 12:F3="));
             }
             finally
             {

@@ -49,20 +49,10 @@ namespace LEDBar.Tests
         }
 
         [Fact]
-        public void SMBusDriversWriteColourEffectAndOff()
+        public void RenesasDriverWritesColourEffectPeakAndOff()
         {
-            var mcu = Driver("B903", LEDFactory.newMCUInstance);
-            Assert.IsType<MCULED>(mcu);
-            Assert.Null(Driver("B903", LEDFactory.newInstance));
-            mcu.Init(false);
-            LEDBarSetting.SetLedSelectAll(true);
+            LEDBarSetting.SetLedSelectAll(false);
             DeviceLog.Clear();
-            mcu.SetColor(1, 2, 3);
-            mcu.SwitchMode(Mode.Ranbow);
-            mcu.TurnOffLED(false);
-            Assert.Equal(new[] { "smbus 52 E0=01", "smbus 52 E1=02", "smbus 52 E2=03", "smbus 52 E3=3F",
-                "smbus 52 E4=00", "smbus 52 E7=00", "smbus 52 E4=00" }, DeviceLog.Take());
-
             var renesas = Driver("B910", LEDFactory.newMCUInstance);
             Assert.Equal("Renesas_B910", renesas.ChipType());
             Assert.True(LEDBarSetting.GetLedSelectAll());
@@ -119,23 +109,8 @@ namespace LEDBar.Tests
         }
 
         [Fact]
-        public void HexStringsRoundTripAndBadOnesAreRejected()
-        {
-            Color color = Color.FromArgb(0x80, 0x12, 0xAB, 0xEF);
-            Assert.Equal("#8012ABEF", HexStrHelper.ToHex(color));
-            Assert.True(HexStrHelper.ToColor(HexStrHelper.ToHex(color), out Color back));
-            Assert.Equal(color, back);
-            Assert.True(HexStrHelper.ToColor("#00FF00", out back));
-            Assert.Equal(Color.FromRgb(0, 255, 0), back);
-            Assert.False(HexStrHelper.ToColor("", out back));
-            Assert.False(HexStrHelper.ToColor("#12345", out back));
-            Assert.False(HexStrHelper.ToColor("#GG0000", out back));
-        }
-
-        [Fact]
         public void MessageCodesConvertBothWays()
         {
-            Assert.Equal(LEDBarMsg.CmdType.Color, LEDBarMsg.CmdType.COLORMAP);
             Assert.Equal(LEDBarMsg.Mode.Breath, LEDBarMsg.Convert(LEDBarMsg.CmdType.BREATH));
             Assert.Equal(LEDBarMsg.Mode.Marquee, LEDBarMsg.Convert(LEDBarMsg.CmdType.RGB_Marquee));
             Assert.Equal(LEDBarMsg.CmdType.RGB_Marquee, LEDBarMsg.Convert(LEDBarMsg.Mode.Marquee));

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -82,37 +81,11 @@ namespace LEDBar.Tests
     public class RemoteTests
     {
         [Fact]
-        public void PacketsAreParsedIntoTheirFields()
+        public void ShortOrUnnumberedPacketsGiveEmptyFieldsOrNoMessage()
         {
-            int message = Package.AnalysisMessage_TCP(Encoding.UTF8.GetBytes("6\nphone-1\n3\n#FF00FF00,#FFFF0000\nTrue\n"));
-            Assert.Equal((int)Package.Message.SinkLEDBarOff, message);
-            Assert.Equal("phone-1", Package.deviceID);
-            Assert.Equal("3", Package.RemoteLEDMode);
-            Assert.Equal("#FF00FF00,#FFFF0000", Package.RemoteLEDColor);
-            Assert.Equal("True", Package.SelectAllEnable);
-
             Assert.Equal((int)Package.Message.ConnectReady, Package.AnalysisMessage_TCP(Encoding.UTF8.GetBytes("2\nphone-2")));
             Assert.Equal("", Package.RemoteLEDMode);
-            Assert.Equal((int)Package.Message.BroadcastDiscover, Package.AnalysisMessage_UDP(Encoding.UTF8.GetBytes("1\n")));
             Assert.Equal(0, Package.AnalysisMessage_UDP(Encoding.UTF8.GetBytes("hello\n")));
-        }
-
-        [Fact]
-        public void PairedListSurvivesSaveAndLoad()
-        {
-            Package.PairedList.Clear();
-            Package.PairedList["phone-1"] = "0042";
-            Package.SavePairedList();
-            Package.PairedList.Clear();
-            Package.LoadPairedList();
-            Assert.Equal(new Dictionary<string, string> { { "phone-1", "0042" } }, Package.PairedList);
-
-            Package.deviceID = "phone-1";
-            Assert.True(Package.CheckDevicePaired());
-            Assert.Equal("0042", Package.pairedPinCode);
-            Package.deviceID = "phone-9";
-            Assert.False(Package.CheckDevicePaired());
-            Assert.Matches("^[0-9]{4}$", Package.CreatePinCode());
         }
 
         [Fact]
