@@ -96,8 +96,9 @@ static Window find_titled(Display *display, Window window, const char *title)
     }
     if (!XQueryTree(display, window, &root, &parent, &children, &count))
         return 0;
-    for (i = 0; i < count && !found; i++)
-        found = find_titled(display, children[i], title);
+    /* Topmost first, as Windows searches in Z order: a newer window of the same title wins. */
+    for (i = count; i > 0 && !found; i--)
+        found = find_titled(display, children[i - 1], title);
     if (children)
         XFree(children);
     return found;

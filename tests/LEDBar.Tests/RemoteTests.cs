@@ -124,6 +124,11 @@ namespace LEDBar.Tests
                     Assert.False(LEDBarSetting.GetLedSelectAll());
                 }
 
+                // The ended session is released: the PC is found again and the device reconnects.
+                Assert.Equal(answer, Remote.Discover());
+                using (TcpClient client = Remote.Connect())
+                    Assert.Equal(((int)Package.Command.ServerPairedCommand).ToString(), Remote.Exchange(client, Package.Message.ConnectReady, "phone-1")[0]);
+
                 using (TcpClient client = Remote.Connect())
                 {
                     string[] reply = Remote.Exchange(client, Package.Message.ConnectReady, "phone-2");
@@ -137,6 +142,20 @@ namespace LEDBar.Tests
                     Assert.Equal("True", reply[5]);
                     Package.LoadPairedList();
                     Assert.Equal(pin, Package.PairedList["phone-2"]);
+                }
+
+                using (TcpClient client = Remote.Connect())
+                {
+                    Remote.Exchange(client, Package.Message.ConnectReady, "phone-3");
+                    // The key N answers the pin code box with No; the closed box of phone-2 keeps its
+                    // title here, so the key is sent until the new box has answered.
+                    Assert.True(Wait.Until(() => MsgSender.PostMsgToWindow("Pincode", 0x0102, 'n', 0) && client.Available > 0));
+                    string[] reply = Remote.Read(client);
+                    Assert.Equal(((int)Package.Command.ServerCheckPairedCommand).ToString(), reply[0]);
+                    Assert.Equal("False", reply[5]);
+                    client.ReceiveTimeout = 1000;
+                    Assert.Throws<System.IO.IOException>(() => Remote.Exchange(client, Package.Message.SetBrightness, "phone-3", "3"));
+                    Assert.Equal(1, LEDBarSetting.GetMode());
                 }
             }
             finally

@@ -450,7 +450,8 @@ namespace LEDBarLibrary.LEDRemote
                                                                             MessageBoxImage.Asterisk,
                                                                             MessageBoxResult.None,
                                                                             MessageBoxOptions.ServiceNotification);
-                                if (result == MessageBoxResult.Yes)
+                                checkPaire = result == MessageBoxResult.Yes;
+                                if (checkPaire)
                                 {
                                     // Remove, then Add, so a device that pairs again replaces its
                                     // old pin instead of throwing on a duplicate key.
@@ -458,7 +459,6 @@ namespace LEDBarLibrary.LEDRemote
                                         Package.PairedList.Remove(Package.deviceID);
                                     Package.PairedList.Add(Package.deviceID, Package.pairedPinCode);
                                     Package.SavePairedList();
-                                    checkPaire = true;
                                     if (!isTCPConnected)
                                     {
                                         isTCPConnected = true;
@@ -466,8 +466,7 @@ namespace LEDBarLibrary.LEDRemote
                                 }
                                 cData = null;
                                 // Always sent, whatever the answer. The checkPaire field carries
-                                // the result, and after one Yes it stays true for later dialogs
-                                // too.
+                                // this dialog's result.
                                 cData = TCPSendFormat(((int)Package.Command.ServerCheckPairedCommand).ToString(), currentUserName, LEDtype, LEDBarSetting.GetLedBarEnable().ToString(), Package.pairedPinCode, this.checkPaire.ToString(), colorData, LEDBarSetting.GetMode().ToString(), LEDBarSetting.GetLedSelectAll().ToString(), colorIndex.ToString(), LEDBarSetting.GetServerLEDStaticEnable().ToString());
 
                                 Console.WriteLine("ServerCheckPairedCommand 1");

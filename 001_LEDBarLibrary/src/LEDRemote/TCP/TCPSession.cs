@@ -64,6 +64,7 @@ namespace LEDBarLibrary.LEDRemote.TCP
             {
                 // A closed or reset connection ends the session like a clean close.
             }
+            tcpClient.Close();
             OnDisconnected?.Invoke(this);
         }
     }
