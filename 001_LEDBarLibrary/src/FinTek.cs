@@ -97,7 +97,6 @@ namespace LEDBarLibrary
             Thread.Sleep(100);
             while (IsSettingSuccess != 1)
             {
-                // A Mode with no case here leaves IsSettingSuccess at 0, so the loop never ends.
                 switch (Mode)
                 {
                     case Mode.Breath:
@@ -140,7 +139,10 @@ namespace LEDBarLibrary
                     case Mode.Waterfall:
                         IsSettingSuccess = _SetType((int)FinTekMode.Waterfall, Col.B, Col.G, Col.R);
                         break;
-
+                    default:
+                        // A Mode with no case here sends nothing and ends the loop.
+                        IsSettingSuccess = 1;
+                        break;
                 }
             }
 

@@ -11,6 +11,7 @@ namespace LEDBarLibrary
     {
         const string ControllerTitle = "PELRAVEL LED Bar Controller";
         const int WM_CLOSE = 0x0010;
+        const int LaunchIdleTimeout = 10000;
 
         public static string GamingCenterPath = @"C:\Program Files\PELRAVEL\Gaming Center\Gaming Center.exe";
 
@@ -56,11 +57,14 @@ namespace LEDBarLibrary
                 PostMessage(hWnd, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
         }
 
+        /// <summary>
+        /// Returns once the launched program can take window messages, or after LaunchIdleTimeout.
+        /// </summary>
         public static void LaunchWithArg(string filepath, string argStr)
         {
             try
             {
-                Process.Start(new ProcessStartInfo(filepath, argStr) { UseShellExecute = true });
+                Process.Start(new ProcessStartInfo(filepath, argStr) { UseShellExecute = true })?.WaitForInputIdle(LaunchIdleTimeout);
             }
             catch (Exception)
             { }

@@ -11,7 +11,7 @@ namespace LEDBarLibrary
         const byte SwTabIndex = 0xF0;
         // 0x80 hands the LEDs to software; bit 0 selects the dual-colour bar.
         const byte ControlIndex = 0xF1;
-        // The effect number; 0xFF turns the LEDs off.
+        // The effect number; in effect 0 (Mode.Color) the LEDs show the colour registers.
         const byte ModeIndex = 0xF2;
         const byte RedIndex = 0xF3;
         const byte GreenIndex = 0xF4;
@@ -20,7 +20,6 @@ namespace LEDBarLibrary
 
         const short SWControl = 0x80;
         const short DualColor = 0x01;
-        const short LEDOff = 0xFF;
 
         protected short LEDPage = 0x12;
         private bool IsDualColor = false;
@@ -57,9 +56,12 @@ namespace LEDBarLibrary
             WriteRegister(S3Index, (short)(isEnable ? 1 : 0));
         }
 
+        /// <summary>
+        /// Off is black, so the next colour write lights the bar again.
+        /// </summary>
         public void LEDoff()
         {
-            WriteRegister(ModeIndex, LEDOff);
+            SetColor(0, 0, 0);
         }
 
         protected void WriteRegister(byte index, short value)

@@ -243,6 +243,13 @@ namespace LEDBar.Tests
                 Assert.Contains("sio 07:F0=01", log);
                 // The machine description gives 55 degrees.
                 Assert.Subset(new HashSet<string>(log), new HashSet<string>(ColourWrites(Colormap.Mode.CPUTemp, 55)));
+
+                // Off, then static colour: the mode register is not left at 0xFF, and the colour is written last.
+                board.Receive((int)LEDBarMsg.CmdType.TURNOFF, 0);
+                board.Receive((int)LEDBarMsg.CmdType.COLORMAP, 0);
+                log = DeviceLog.Take();
+                Assert.NotEqual("sio 12:F2=FF", log.LastOrDefault(l => l.StartsWith("sio 12:F2=")));
+                Assert.Equal(new[] { "F3", "F4", "F5" }, log.Skip(log.Count - 3).Select(l => l.Substring(7, 2)));
             }
             finally
             {

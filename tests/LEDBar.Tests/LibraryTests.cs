@@ -73,6 +73,9 @@ namespace LEDBar.Tests
             var fintek = Driver("B905", LEDFactory.newMCUInstance);
             Assert.IsType<FinTek>(fintek);
             DeviceLog.Clear();
+            var noCase = new System.Threading.Thread(() => fintek.SwitchMode(Mode.SC_Flash)) { IsBackground = true };
+            noCase.Start();
+            Assert.True(noCase.Join(5000));
             fintek.SetColor(1, 2, 3);
             fintek.SwitchMode(Mode.Waterfall);
             fintek.TurnOffLED(true);
@@ -95,7 +98,7 @@ namespace LEDBar.Tests
             led.SetS3Mode(true);
             led.LEDoff();
             Assert.Equal(new[] { "sio 12:F1=80", "sio 12:F3=01", "sio 12:F4=02", "sio 12:F5=03",
-                "sio 12:F2=02", "sio 12:F6=01", "sio 12:F2=FF" }, DeviceLog.Take());
+                "sio 12:F2=02", "sio 12:F6=01", "sio 12:F3=00", "sio 12:F4=00", "sio 12:F5=00" }, DeviceLog.Take());
 
             Driver("B09011", LEDFactory.newInstance).EnableSWControl();
             Assert.Contains("sio 12:F1=81", DeviceLog.Take());
