@@ -28,11 +28,16 @@ namespace MysticLight_Standalone
             PageHost.Content = Pages.Current;
         }
 
+        /// <summary>
+        /// Every page is handed the choice, so a page without it clears its buttons.
+        /// </summary>
         private void Page_CheckcurrentMode(object sender, EventArgs e)
         {
             LEDBarMsg.Mode mode = (LEDBarMsg.Mode)sender;
             LEDBarSetting.SetMode((int)mode);
             MsgSender.Send(LEDBarMsg.CmdMessageID, (int)LEDBarMsg.Convert(mode));
+            foreach (IModePage page in Pages)
+                page.SelectMode(mode);
         }
 
         private void Previous_Click(object sender, RoutedEventArgs e)
