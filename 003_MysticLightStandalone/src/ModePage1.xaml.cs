@@ -96,6 +96,14 @@ namespace MysticLight_Standalone
             // SelectMode is not reported back through CheckcurrentMode.
             RemoveLedModeCheckedEvent();
 
+            // Any other mode lets Static be clicked again and hides its colour window.
+            if (mode != LEDBarLibrary.LEDBarMsg.Mode.Static)
+            {
+                rbtnStatic.IsEnabled = true;
+                if (StaticsettingWindow != null)
+                    StaticsettingWindow.HideWindow();
+            }
+
             switch (mode)
             {
                 case  LEDBarLibrary.LEDBarMsg.Mode.Audio:
