@@ -10,7 +10,8 @@
  *   setupapi/hid  device interface paths from the machine description, read at each listing.
  *   inpout32   the chip behind the page/index/data ports 0xA00-0xA02 (a register file seeded
  *              from the machine description) and the SMBus host controllers at 0xF000-0xF0FF.
- *   MSILedDll  the FinTek USB chip: each call is logged and accepted.
+ *   MSILedDll  the FinTek USB chip: each call is logged and accepted while the chip's USB id
+ *              (VID_2C42&PID_1205) is in the machine description; an unplugged chip never answers.
  *   ADL/NDA    GPU counts from the machine description.
  * The machine description is the file named by LEDBAR_MACHINE; device-level writes are appended
  * to the file named by LEDBAR_DEVICE_LOG ("sio PAGE:INDEX=VALUE", "smbus SLAVE CMD=DATA",
@@ -313,8 +314,18 @@ short Inp32(short port_address)
 
 /* ---- MSILedDll: the FinTek USB chip ---- */
 
+static void find_fintek(const char *value, void *ctx)
+{
+    if (strstr(value, "VID_2C42&PID_1205"))
+        *(int *)ctx = 1;
+}
+
 int _SetType(int type, int a, int b, int c)
 {
+    int present = 0;
+    each_line("wmi", find_fintek, &present);
+    if (!present)
+        return 0;
     device_log("fintek %d %d %d %d", type, a, b, c);
     return 1;
 }

@@ -204,8 +204,9 @@ namespace LEDBarLibrary
 			// Get WMI list
 			try
 			{
-				ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", "SELECT * FROM Win32_VideoController");
-				foreach (ManagementObject obj in searcher.Get())
+				using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", "SELECT * FROM Win32_VideoController"))
+				using (ManagementObjectCollection controllers = searcher.Get())
+				foreach (ManagementObject obj in controllers)
 				{
 					WMI_VGA tmpVGA = new WMI_VGA();
 					tmpVGA.Name = obj["Name"].ToString();
@@ -227,9 +228,11 @@ namespace LEDBarLibrary
 
 					List_WMI_VGA.Add(tmpVGA);
 				}
-				// This throws ArgumentOutOfRangeException when WMI returns no controllers, which
-				// the ManagementException catch does not handle.
-				string tmpAMD = List_WMI_VGA[0].Name.Replace("AMD Radeon (TM) ", "");
+				// WMI may return no controllers; the list is then left empty.
+				if (List_WMI_VGA.Count > 0)
+				{
+					string tmpAMD = List_WMI_VGA[0].Name.Replace("AMD Radeon (TM) ", "");
+				}
 			}
 			catch (ManagementException)
 			{
@@ -340,8 +343,8 @@ namespace LEDBarLibrary
 												}
 
 
-												// Check PartNumber mach GraphicsNumber
-												if (PartNumber_tmp.Equals(NDA_ConvertPartNumber))
+												// Check PartNumber mach GraphicsNumber; a card without a part number matches no row
+												if (NDAinfo.Card_BIOS_PartNumber != null && PartNumber_tmp.Equals(NDA_ConvertPartNumber))
 												{
 													//If mach,Check Number not 000
 													if (G_Number_3rd != 0 || G_Number_4th != 0 || G_Number_5th != 0)

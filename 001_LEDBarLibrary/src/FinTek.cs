@@ -43,6 +43,9 @@ namespace LEDBarLibrary
         [DllImport("MSILedDll.dll", EntryPoint = "_SetType", CallingConvention = CallingConvention.Cdecl)]
         static extern int _SetType(int Type, int Tmp1, int Tmp2, int Tmp3);
         private string Chiptype = "Fintek";
+        // A call the chip does not accept is tried again, up to SetTypeTries calls in all.
+        const int SetTypeTries = 10;
+        const int RetryDelay = 100;
 
         public FinTek()
         {
@@ -59,21 +62,24 @@ namespace LEDBarLibrary
 
         public void Init(bool IsSupportVGA)
         {
-            // This retries with no delay or limit until the chip accepts, so the thread blocks
-            // forever if the device never answers.
-            while (_SetType(0, 170, 0, 0) != 1)
+            // Retries RetryDelay ms apart until the chip accepts, and gives up after SetTypeTries
+            // calls, so a chip that never answers does not hold the thread.
+            int tries = 1;
+            while (_SetType(0, 170, 0, 0) != 1 && tries++ < SetTypeTries)
             {
+                Thread.Sleep(RetryDelay);
             }
-            // Waits one second after the init call succeeds before any further command.
+            // Waits one second after the init call before any further command.
             Thread.Sleep(1000);
         }
 
         public void SetColor(short r, short g, short b)
         {
-            // Blocks until the chip accepts the static colour. The colour is passed in b, g, r
-            // order.
-            while (_SetType((int)FinTekMode.Static, b, g, r) != 1)
-            { }
+            // Retries like Init until the chip accepts the static colour. The colour is passed in
+            // b, g, r order.
+            int tries = 1;
+            while (_SetType((int)FinTekMode.Static, b, g, r) != 1 && tries++ < SetTypeTries)
+            { Thread.Sleep(RetryDelay); }
 
         }
 
@@ -91,12 +97,15 @@ namespace LEDBarLibrary
         {
             Color Col;
             int IsSettingSuccess = 0;
+            int tries = 0;
             LEDBarSetting.GetSelectedColor(out Col);
             // Only Random and Waterfall use the selected colour. It is read once, before the retry
             // loop.
             Thread.Sleep(100);
-            while (IsSettingSuccess != 1)
+            // Retries like Init until the chip accepts the mode.
+            while (IsSettingSuccess != 1 && tries++ < SetTypeTries)
             {
+                if (tries > 1) Thread.Sleep(RetryDelay);
                 switch (Mode)
                 {
                     case Mode.Breath:

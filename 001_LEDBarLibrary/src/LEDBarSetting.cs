@@ -295,13 +295,13 @@ namespace LEDBarLibrary
 
         /// <summary>
         /// On first run, seeds LEDs 1 to 8 with the current default colour and writes the file.
-        /// Because the list is not cleared first, a second call before the file exists throws on
-        /// duplicate keys.
+        /// The list is cleared first, so a second call before the file exists seeds it again.
         /// </summary>
         public static void SyncLEDNumList()
         {
             if (!File.Exists(fileName))
             {
+                LEDNumList.Clear();
                 for (int i = 1; i < 9; i++)
                 {
                     LEDNumList.Add(i.ToString(), DefaultLEDColor.ToString());

@@ -103,9 +103,8 @@ namespace LEDBarLibrary
                     if (fintek.DeviceReady == 0) return null;
                     else return fintek;
                 case LEDType.RenesasLED:
-                    // These are exact comparisons, unlike the Contains match that chose the type.
-                    // A name such as "XB910" picks Renesas but falls through to the plain driver.
-                    if (ModelName == "B910")
+                    // Matched with Contains, like the fragment that chose the type.
+                    if (ModelName.Contains("B910"))
                     {
                         // B910 also forces select-all on in the settings.
                         LEDBarSetting.SetLedSelectAll(true);
@@ -113,7 +112,7 @@ namespace LEDBarLibrary
                         tmp.SetChiptype(Chiptype.Renesas_B910);
                         return tmp;
                     }
-                    else if (ModelName == "B909")
+                    else if (ModelName.Contains("B909"))
                     {
                         RenesasLED tmp = new RenesasLED();
                         tmp.SetChiptype(Chiptype.Renesas_B909);

@@ -53,7 +53,8 @@ namespace LEDBar.Tests
         {
             LEDBarSetting.SetLedSelectAll(false);
             DeviceLog.Clear();
-            var renesas = Driver("B910", LEDFactory.newMCUInstance);
+            // The product name holds the model among other text.
+            var renesas = Driver("MS-B9101", LEDFactory.newMCUInstance);
             Assert.Equal("Renesas_B910", renesas.ChipType());
             Assert.True(LEDBarSetting.GetLedSelectAll());
             Assert.Equal("Renesas_R5F104", Driver("B912", LEDFactory.newMCUInstance).ChipType());
@@ -81,6 +82,15 @@ namespace LEDBar.Tests
             fintek.TurnOffLED(true);
             LEDBarSetting.GetSelectedColor(out Color selected);
             Assert.Equal(new[] { "fintek 2 3 2 1", $"fintek 13 {selected.B} {selected.G} {selected.R}", "fintek 0 85 0 0" }, DeviceLog.Take());
+
+            // An unplugged chip never answers: each call gives up instead of holding the thread.
+            Assert.True(OnMachine("VID_2C42", "", () =>
+            {
+                var unplugged = new System.Threading.Thread(() => { fintek.Init(false); fintek.SetColor(1, 2, 3); fintek.SwitchMode(Mode.Breath); }) { IsBackground = true };
+                unplugged.Start();
+                return unplugged.Join(10000);
+            }));
+            Assert.Empty(DeviceLog.Take());
 
             Assert.Null(OnMachine("VID_2C42", "", () => Driver("B905", LEDFactory.newMCUInstance)));
         }
@@ -164,6 +174,8 @@ namespace LEDBar.Tests
             Assert.True(CheckVGAList.parseCFG());
             Assert.False(CheckVGAList.Compare_Support_VGA());
             Assert.True(LEDBarSetting.GetVGASupport());
+
+            Assert.False(OnMachine("Win32_VideoController", "", CheckVGAList.Compare_Support_VGA));
         }
     }
 }

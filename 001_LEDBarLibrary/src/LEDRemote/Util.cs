@@ -120,15 +120,18 @@ namespace LEDBarLibrary.LEDRemote
                                                          LEDtype,
                                                          LEDBarSetting.GetLedBarEnable().ToString(),
                                                          Package.pairedPinCode,
+                                                         "@FF",
                                                          colorData,
-                                                         "@FF",
-                                                         "@FF",
+                                                         LEDBarSetting.GetMode().ToString(),
                                                          LEDBarSetting.GetLedSelectAll().ToString(),
                                                          colorBarIndex.ToString(),
                                                          LEDBarSetting.GetServerLEDStaticEnable().ToString());
-                    // Writes on the background task thread and assumes tcpSession is still set. A
-                    // disconnect during the loop leaves this pointing at a closed or null session.
-                    tcpSession.Write(sData, 0, sData.Length, ((int)Package.Command.ServerAbleRemoteCommand).ToString());
+                    // Writes on the background task thread. A session the remote closed fails the
+                    // write quietly; once Stop has dropped the session there is nothing to probe.
+                    TCPSession session = tcpSession;
+                    if (session == null)
+                        return;
+                    session.Write(sData, 0, sData.Length, ((int)Package.Command.ServerAbleRemoteCommand).ToString());
 
                     // The flag is set on the TCP receive path while this loop sleeps. So a reply
                     // can arrive up to 10 seconds before it is noticed.
@@ -215,7 +218,8 @@ namespace LEDBarLibrary.LEDRemote
 
             try
             {
-
+                // The next accepted session starts the liveness timer again.
+                DetectClientTimer.Stop();
 
                 if (tcpServer != null)
                 {
