@@ -192,8 +192,9 @@ namespace LEDBarController
                 else {
                     if (isShutdown)
                     {
-                        // Shutdown switches the LEDs off without stopping the software effects,
-                        // since the process is ending.
+                        // Shutdown stops the software effects first, so no timer lights the LEDs
+                        // again after they are switched off.
+                        Stop();
                         LEDUtil.TurnOffLED(true);
                     }
                     else

@@ -355,11 +355,13 @@ namespace LEDBarController
                 VRDetector.Dispose();
                 MonitorDetector.Dispose();
                 SystemEvents.PowerModeChanged -= SystemEvents_PowerModeChanged;
+                SystemEvents.SessionEnding -= SystemEvents_SessionEnding;
                 WtsAPI.WTSUnRegisterSessionNotification(this.Handle);
                 LEDRemoteUtil.Stop();
                 LEDRemoteUtil.OnRemoteLED -= LEDRemoteUtil_OnRemoteLED;
 
                 HidDeviceHelper.UnregisterHidNotification(this.Handle);
+                MonitorDeviceHelper.UnregisterHidNotification(this.Handle);
             }
             catch
             {

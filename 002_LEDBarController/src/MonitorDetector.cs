@@ -100,7 +100,7 @@ namespace LEDBarController
                         LEDBarSetting.SetMonitorEnable(isDetected);
                         if (OnDetected != null)
                         {
-                            OnDetected(MonitorHelper.IsDetected());
+                            OnDetected(isDetected);
                         }
                     }
                 }

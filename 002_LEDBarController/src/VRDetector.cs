@@ -101,7 +101,7 @@ namespace LEDBarController
                         LEDBarSetting.SetVRDeviceEnable(isDetected);
                         if (OnDetected != null)
                         {
-                            OnDetected(VRHelper.IsDetected());
+                            OnDetected(isDetected);
                         }
                     }
                 }

@@ -132,8 +132,9 @@ namespace LEDBar.Tests
                 receiver.ChangeStatus(false, false);
                 Assert.Equal("smbus 52 E4=00", DeviceLog.Take().Last());
 
+                // Shutdown stops the effects (the CPU temperature reading among them), then turns off.
                 receiver.ChangeStatus(false, true);
-                Assert.Equal(new[] { "smbus 52 E4=00" }, DeviceLog.Take());
+                Assert.Equal(new[] { "sio 07:F0=00", "smbus 52 E4=00" }, DeviceLog.Take());
             }
             finally
             {

@@ -9,9 +9,17 @@ namespace LEDBarController.Helper
     {
         public static readonly Guid MonitorGuid = new Guid("E6F07B5F-EE97-4A90-B076-33F57BF4EAA7");
 
+        private static IntPtr NotificationHandle = IntPtr.Zero;
+
         public static void RegisterHidNotification(IntPtr hWnd)
         {
-            HidDeviceHelper.RegisterNotification(hWnd, MonitorGuid);
+            NotificationHandle = HidDeviceHelper.RegisterNotification(hWnd, MonitorGuid);
+        }
+
+        public static void UnregisterHidNotification(IntPtr hWnd)
+        {
+            HidDeviceHelper.UnregisterNotification(NotificationHandle);
+            NotificationHandle = IntPtr.Zero;
         }
     }
 }
