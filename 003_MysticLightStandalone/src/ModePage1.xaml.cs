@@ -38,10 +38,12 @@ namespace MysticLight_Standalone
             rbtnStatic.IsEnabled = false;
             OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Static);
             // The settings window is created once and reused; each click shows the same instance
-            // again.
+            // again. A window closed from its title bar cannot be shown again, so closing it lets
+            // Static be clicked again for a new one.
             if (StaticsettingWindow == null)
             {
                 StaticsettingWindow = new StaticLEDSetting();
+                StaticsettingWindow.Closed += (s, args) => { StaticsettingWindow = null; rbtnStatic.IsEnabled = true; };
                 StaticsettingWindow.ShowWindow();
             }
             else

@@ -132,7 +132,8 @@ namespace MysticLight_Standalone
         }
 
         /// <summary>
-        /// Starts hidden and returns the process handle, or IntPtr.Zero when starting fails.
+        /// Starts hidden and returns the process handle, or IntPtr.Zero when starting fails. The
+        /// caller owns the handle: disposing the Process leaves it open.
         /// </summary>
         public static IntPtr LaunchWithArgForOC(string filepath, string argStr)
         {
@@ -148,7 +149,9 @@ namespace MysticLight_Standalone
                     p.StartInfo.Arguments = argStr;
                     p.Start();
 
-                    return p.Handle;
+                    IntPtr handle = p.Handle;
+                    p.SafeHandle.SetHandleAsInvalid();
+                    return handle;
                 }
             }
             catch (Exception)
