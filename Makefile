@@ -4,7 +4,7 @@ BIN := bin/$(CONFIG)/net48
 NUGET := $(shell dotnet nuget locals global-packages --list 2>/dev/null | sed 's/^global-packages: //')
 XUNIT := $(NUGET)/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe
 
-CONTROLLER_DIR := 002_LEDBarController/$(BIN)
+CONTROLLER_DIR := LEDBarController/$(BIN)
 TESTS_DIR := tests/LEDBar.Tests/$(BIN)
 GAMING_CENTER_DIR := stubs/GamingCenter/$(BIN)
 RUN_DIRS := $(CONTROLLER_DIR) $(TESTS_DIR) $(GAMING_CENTER_DIR)
