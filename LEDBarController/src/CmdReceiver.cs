@@ -79,11 +79,11 @@ namespace LEDBarController
             {
                 switch (cmdType)
                 {
-                    case LEDBarMsg.CmdType.AUDIO:
-                    case LEDBarMsg.CmdType.BREATH:
-                    case LEDBarMsg.CmdType.GRADIENTCOLOR:
-                    case LEDBarMsg.CmdType.COLORMAP:
-                    case LEDBarMsg.CmdType.CPUTEMP:
+                    case LEDBarMsg.CmdType.Audio:
+                    case LEDBarMsg.CmdType.Breath:
+                    case LEDBarMsg.CmdType.GradientColor:
+                    case LEDBarMsg.CmdType.Color:
+                    case LEDBarMsg.CmdType.CPUTemp:
                     case LEDBarMsg.CmdType.NOISE:
                     case LEDBarMsg.CmdType.MUSIC:
                     case LEDBarMsg.CmdType.BLINK:
@@ -97,16 +97,16 @@ namespace LEDBarController
                     case LEDBarMsg.CmdType.BUBBLE_V2:
 
                     case LEDBarMsg.CmdType.STREAMER:
-                    case LEDBarMsg.CmdType.METEOR:
+                    case LEDBarMsg.CmdType.RGB_Meteor_shower:
 
                     case LEDBarMsg.CmdType.SUPRACOLOR:
-                    case LEDBarMsg.CmdType.RAINBOW:
+                    case LEDBarMsg.CmdType.Rainbow:
                     case LEDBarMsg.CmdType.WAVE:
 
                     case LEDBarMsg.CmdType.BREATH_V2:
                     case LEDBarMsg.CmdType.SWEETLIFE:
                     case LEDBarMsg.CmdType.AURARGB:
-                    case LEDBarMsg.CmdType.FLASH:
+                    case LEDBarMsg.CmdType.Flashing:
                     case LEDBarMsg.CmdType.Random:
                     case LEDBarMsg.CmdType.RGB_lightning:
                     case LEDBarMsg.CmdType.RGB_Marquee:
@@ -118,16 +118,16 @@ namespace LEDBarController
                         // which stops whatever effect was running first.
                         SetMode(LEDBarMsg.Convert(cmdType));
                         break;
-                    case LEDBarMsg.CmdType.MCU_S_3ON:
+                    case LEDBarMsg.CmdType.S3ModeEnable:
                         LEDUtil.SetS3Mode(true);
                         break;
-                    case LEDBarMsg.CmdType.MCU_S_3OFF:
+                    case LEDBarMsg.CmdType.S3ModeDisable:
                         LEDUtil.SetS3Mode(false);
                         break;
-                    case LEDBarMsg.CmdType.TURNOFF:
+                    case LEDBarMsg.CmdType.LEDBarTurnOff:
                         TurnOffLED();
                         break;
-                    case LEDBarMsg.CmdType.CHANGELEDNUM:
+                    case LEDBarMsg.CmdType.DynamicColorSetting:
                         DynamicSetColor();
                         break;
                     case LEDBarMsg.CmdType.INIT:
@@ -205,7 +205,7 @@ namespace LEDBarController
                         if (IsSupportMCULed)
                         {
                             if (LEDBarSetting.GetS3Mode())
-                                LEDUtil.MCULED_Mode(Interface.Mode.SC_Breath);
+                                LEDUtil.MCULED_Mode(Interface.Mode.Breath);
                             else
                             {
                                 LEDUtil.TurnOffLED(true);
@@ -278,26 +278,26 @@ namespace LEDBarController
             switch (mode)
             {
                 case LEDBarMsg.Mode.Audio:
-                    LEDUtil.SWControl_SwitchMode(Interface.Mode.SC_WEI_On);
+                    LEDUtil.SWControl_SwitchMode(Interface.Mode.Color);
                     StartAudioMode();
                     break;
                 case LEDBarMsg.Mode.Breath:
                     // Clears the static colour before handing the effect to the chip.
                     LEDUtil.SetColor(0, 0, 0);
-                    LEDUtil.SWControl_SwitchMode(Interface.Mode.SC_Breath);
+                    LEDUtil.SWControl_SwitchMode(Interface.Mode.Breath);
                     break;
                 case LEDBarMsg.Mode.GradientColor:
                     LEDUtil.SetColor(0, 0, 0);
-                    LEDUtil.SWControl_SwitchMode(Interface.Mode.SC_Gradient);
+                    LEDUtil.SWControl_SwitchMode(Interface.Mode.GradientColor);
                     break;
-                case LEDBarMsg.Mode.CpuTemp:
-                    LEDUtil.SWControl_SwitchMode(Interface.Mode.SC_WEI_On);
+                case LEDBarMsg.Mode.CPUTemp:
+                    LEDUtil.SWControl_SwitchMode(Interface.Mode.Color);
                     StartCPUTempMode();
                     break;
                 default:
                     // Static colour and unknown modes: chip in plain-on mode, then the saved or
                     // default colour.
-                    LEDUtil.SWControl_SwitchMode(Interface.Mode.SC_WEI_On);
+                    LEDUtil.SWControl_SwitchMode(Interface.Mode.Color);
                     SetColor();
                     break;
             }
@@ -319,7 +319,7 @@ namespace LEDBarController
                 case LEDBarMsg.Mode.GradientColor:
                     StartGradientColorMode();
                     break;
-                case LEDBarMsg.Mode.CpuTemp:
+                case LEDBarMsg.Mode.CPUTemp:
                     StartCPUTempMode();
                     break;
                 default:
@@ -333,14 +333,14 @@ namespace LEDBarController
             switch (mode)
             {
                 case LEDBarMsg.Mode.Audio:
-                    LEDUtil.MCULED_Mode(Interface.Mode.SC_Audio);
+                    LEDUtil.MCULED_Mode(Interface.Mode.Audio);
                     StartAudioMode();
                     break;
                 case LEDBarMsg.Mode.Breath:
-                    LEDUtil.MCULED_Mode(Interface.Mode.SC_Breath);
+                    LEDUtil.MCULED_Mode(Interface.Mode.Breath);
                     break;
                 case LEDBarMsg.Mode.GradientColor:
-                    LEDUtil.MCULED_Mode(Interface.Mode.SC_Gradient);
+                    LEDUtil.MCULED_Mode(Interface.Mode.GradientColor);
                     break;
                 case LEDBarMsg.Mode.NoiseLight:
                     LEDUtil.MCULED_Mode(Interface.Mode.SC_NoiseLight);
@@ -354,8 +354,8 @@ namespace LEDBarController
                 case LEDBarMsg.Mode.Streamer:
                     LEDUtil.MCULED_Mode(Interface.Mode.SC_Streamer);
                     break;
-                case LEDBarMsg.Mode.Meteor:
-                    LEDUtil.MCULED_Mode(Interface.Mode.SC_Meteor);
+                case LEDBarMsg.Mode.RGB_Meteor_shower:
+                    LEDUtil.MCULED_Mode(Interface.Mode.RGB_Meteor_shower);
                     break;
                 case LEDBarMsg.Mode.AudioV2:
                     LEDUtil.MCULED_Mode(Interface.Mode.SC_AudioV2);
@@ -387,7 +387,7 @@ namespace LEDBarController
                     LEDUtil.MCULED_Mode(Interface.Mode.SupraColor);
                     break;
                 case LEDBarMsg.Mode.Rainbow:
-                    LEDUtil.MCULED_Mode(Interface.Mode.SC_Rainbow);
+                    LEDUtil.MCULED_Mode(Interface.Mode.Rainbow);
                     break;
                 case LEDBarMsg.Mode.Wave:
                     LEDUtil.MCULED_Mode(Interface.Mode.SC_Wave);
@@ -399,7 +399,7 @@ namespace LEDBarController
                 case LEDBarMsg.Mode.SweetLife:
                     LEDUtil.MCULED_Mode(Interface.Mode.SC_SweetLife);
                     break;
-                case LEDBarMsg.Mode.Flash:
+                case LEDBarMsg.Mode.Flashing:
                     LEDUtil.MCULED_Mode(Interface.Mode.SC_Flash);
                     break;
                 case LEDBarMsg.Mode.AuroraRGB:
@@ -408,10 +408,10 @@ namespace LEDBarController
                 case LEDBarMsg.Mode.Random:
                     LEDUtil.MCULED_Mode(Interface.Mode.Random);
                     break;
-                case LEDBarMsg.Mode.Lighting:
+                case LEDBarMsg.Mode.RGB_lightning:
                     LEDUtil.MCULED_Mode(Interface.Mode.RGB_lightning);
                     break;
-                case LEDBarMsg.Mode.Marquee:
+                case LEDBarMsg.Mode.RGB_Marquee:
                     LEDUtil.MCULED_Mode(Interface.Mode.RGB_Marquee);
                     break;
                 case LEDBarMsg.Mode.Kaleidoscope:
@@ -427,7 +427,7 @@ namespace LEDBarController
                     LEDUtil.MCULED_Mode(Interface.Mode.Pendulum);
                     break;
                 default:
-                    LEDUtil.MCULED_Mode(Interface.Mode.SC_WEI_On);
+                    LEDUtil.MCULED_Mode(Interface.Mode.Color);
                     SetColor();
                     break;
             }
@@ -529,7 +529,7 @@ namespace LEDBarController
             Stop();
             if (IsSupportLedSwTab)
             {
-                LEDUtil.SWControl_SwitchMode(Interface.Mode.SC_WEI_On);
+                LEDUtil.SWControl_SwitchMode(Interface.Mode.Color);
                 LEDUtil.SetColor(0, 0, 0);
             }
             else

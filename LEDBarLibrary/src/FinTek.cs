@@ -28,7 +28,7 @@ namespace LEDBarLibrary
             Static,
             Breathing,
             Random,
-            Ranbow,
+            Rainbow,
             Meteor,
             lightning,
             Marquee,
@@ -121,8 +121,8 @@ namespace LEDBarLibrary
                     case Mode.Random:
                         IsSettingSuccess = _SetType((int)FinTekMode.Random, Col.B, Col.G, Col.R);
                         break;
-                    case Mode.Ranbow:
-                        IsSettingSuccess = _SetType((int)FinTekMode.Ranbow, 0, 0, 0);
+                    case Mode.Rainbow:
+                        IsSettingSuccess = _SetType((int)FinTekMode.Rainbow, 0, 0, 0);
                         break;
                     case Mode.RGB_Meteor_shower:
                         IsSettingSuccess = _SetType((int)FinTekMode.Meteor, 0, 0, 0);

@@ -24,7 +24,7 @@ namespace LEDBarLibrary
             GradientColor = 4,
             CPUTemp = 5,
             Random = 6,
-            Ranbow = 7,
+            Rainbow = 7,
             RGB_Meteor_shower = 8,
             RGB_lightning = 9,
             RGB_Marquee = 13,
@@ -83,19 +83,6 @@ namespace LEDBarLibrary
             /// Mode.None.
             /// </summary>
             INIT,
-
-            AUDIO = Audio,
-            BREATH = Breath,
-            GRADIENTCOLOR = GradientColor,
-            COLORMAP = Color,
-            CPUTEMP = CPUTemp,
-            RAINBOW = Ranbow,
-            METEOR = RGB_Meteor_shower,
-            FLASH = Flashing,
-            MCU_S_3ON = S3ModeEnable,
-            MCU_S_3OFF = S3ModeDisable,
-            TURNOFF = LEDBarTurnOff,
-            CHANGELEDNUM = DynamicColorSetting,
         }
 
         /// <summary>
@@ -113,7 +100,7 @@ namespace LEDBarLibrary
             GradientColor = 4,
             CPUTemp = 5,
             Random = 6,
-            Ranbow = 7,
+            Rainbow = 7,
             RGB_Meteor_shower = 8,
             RGB_lightning = 9,
             RGB_Marquee = 10,
@@ -147,16 +134,6 @@ namespace LEDBarLibrary
             BreathV2,
             SweetLife,
             AuroraRGB,
-
-            Static = Color,
-            Breathing = Breath,
-            Gradient = GradientColor,
-            CpuTemp = CPUTemp,
-            Rainbow = Ranbow,
-            Meteor = RGB_Meteor_shower,
-            Lighting = RGB_lightning,
-            Marquee = RGB_Marquee,
-            Flash = Flashing,
         }
 
         /// <summary>
@@ -186,8 +163,8 @@ namespace LEDBarLibrary
                 case CmdType.Random:
                     result = Mode.Random;
                     break;
-                case CmdType.Ranbow:
-                    result = Mode.Ranbow;
+                case CmdType.Rainbow:
+                    result = Mode.Rainbow;
                     break;
                 case CmdType.RGB_Meteor_shower:
                     result = Mode.RGB_Meteor_shower;
@@ -311,8 +288,8 @@ namespace LEDBarLibrary
                 case Mode.Random:
                     result = CmdType.Random;
                     break;
-                case Mode.Ranbow:
-                    result = CmdType.Ranbow;
+                case Mode.Rainbow:
+                    result = CmdType.Rainbow;
                     break;
                 case Mode.RGB_Meteor_shower:
                     result = CmdType.RGB_Meteor_shower;

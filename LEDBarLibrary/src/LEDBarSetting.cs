@@ -279,11 +279,11 @@ namespace LEDBarLibrary
             return mode;
         }
         /// <summary>
-        /// Defaults to the CmdType code for Ranbow (7), not its Mode value.
+        /// Defaults to the CmdType code for Rainbow (7), not its Mode value.
         /// </summary>
         public static int GetDynamicSettingState()
         {
-            int mode = (int)LEDBarLibrary.LEDBarMsg.CmdType.Ranbow;
+            int mode = (int)LEDBarLibrary.LEDBarMsg.CmdType.Rainbow;
             try
             {
                 mode = Convert.ToInt32(GetKeyValue(LEDDynamicSettingName));

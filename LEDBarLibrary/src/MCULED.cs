@@ -120,7 +120,7 @@ namespace LEDBarLibrary
 				case Mode.Random:
 					SMbusUtility.WriteByte(MCU_ID, 0xE6, 0x00);
 					break;
-				case Mode.Ranbow:
+				case Mode.Rainbow:
 					SMbusUtility.WriteByte(MCU_ID, 0xE7, 0x00);
 					break;
 				case Mode.RGB_Meteor_shower:

@@ -36,7 +36,7 @@ namespace MysticLight_Standalone
         {
             rbtnStatic.IsChecked = true;
             rbtnStatic.IsEnabled = false;
-            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Static);
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Color);
             // The settings window is created once and reused; each click shows the same instance
             // again. A window closed from its title bar cannot be shown again, so closing it lets
             // Static be clicked again for a new one.
@@ -54,22 +54,22 @@ namespace MysticLight_Standalone
 
         private void RbGradientColor_Checked(object sender, RoutedEventArgs e)
         {
-            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Gradient);
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.GradientColor);
         }
 
         private void RbtnMarquee_Checked(object sender, RoutedEventArgs e)
         {
-            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Marquee);
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.RGB_Marquee);
         }
 
         private void RbtnLighting_Checked(object sender, RoutedEventArgs e)
         {
-            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Lighting);
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.RGB_lightning);
         }
 
         private void RbtnMeteor_Checked(object sender, RoutedEventArgs e)
         {
-            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Meteor);
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.RGB_Meteor_shower);
         }
 
         private void RbtnRandom_Checked(object sender, RoutedEventArgs e)
@@ -84,7 +84,7 @@ namespace MysticLight_Standalone
 
         private void RbtnBreathing_Checked(object sender, RoutedEventArgs e)
         {
-            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Breathing);
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Breath);
         }
 
         private void RbtnAudio_Checked(object sender, RoutedEventArgs e)
@@ -99,7 +99,7 @@ namespace MysticLight_Standalone
             RemoveLedModeCheckedEvent();
 
             // Any other mode lets Static be clicked again and hides its colour window.
-            if (mode != LEDBarLibrary.LEDBarMsg.Mode.Static)
+            if (mode != LEDBarLibrary.LEDBarMsg.Mode.Color)
             {
                 rbtnStatic.IsEnabled = true;
                 if (StaticsettingWindow != null)
@@ -112,11 +112,11 @@ namespace MysticLight_Standalone
                     rbtnAudio.IsChecked = true;
                     break;
 
-                case  LEDBarLibrary.LEDBarMsg.Mode.Breathing:
+                case  LEDBarLibrary.LEDBarMsg.Mode.Breath:
                     rbtnBreathing.IsChecked = true;
                     break;
 
-                case LEDBarLibrary.LEDBarMsg.Mode.Static:
+                case LEDBarLibrary.LEDBarMsg.Mode.Color:
                     rbtnStatic.IsChecked = true;
                     break;
                 
@@ -128,18 +128,18 @@ namespace MysticLight_Standalone
                     rbtnRainbow.IsChecked = true;
                     break;
 
-                case LEDBarLibrary.LEDBarMsg.Mode.Meteor:
+                case LEDBarLibrary.LEDBarMsg.Mode.RGB_Meteor_shower:
                     rbtnMeteor.IsChecked = true;
                     break;
 
-                case LEDBarLibrary.LEDBarMsg.Mode.Lighting:
+                case LEDBarLibrary.LEDBarMsg.Mode.RGB_lightning:
                     rbtnLightning.IsChecked = true;
                     break;
 
-                case LEDBarLibrary.LEDBarMsg.Mode.Marquee:
+                case LEDBarLibrary.LEDBarMsg.Mode.RGB_Marquee:
                     rbtnMarquee.IsChecked = true;
                     break;
-                case LEDBarLibrary.LEDBarMsg.Mode.Gradient:
+                case LEDBarLibrary.LEDBarMsg.Mode.GradientColor:
                     rbtnGradient.IsChecked = true;
                     break;
                 // A mode with no button on this page leaves every button here unchecked.

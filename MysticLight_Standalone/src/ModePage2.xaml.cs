@@ -37,7 +37,7 @@ namespace MysticLight_Standalone
                     rbtnKaleidoscope.IsChecked = true;
                     break;
 
-                case LEDBarLibrary.LEDBarMsg.Mode.Breathing:
+                case LEDBarLibrary.LEDBarMsg.Mode.Breath:
                     rbtnBreathing.IsChecked = true;
                     break;
 
@@ -53,11 +53,11 @@ namespace MysticLight_Standalone
                     rbtnWaterfall.IsChecked = true;
                     break;
 
-                case LEDBarLibrary.LEDBarMsg.Mode.Lighting:
+                case LEDBarLibrary.LEDBarMsg.Mode.RGB_lightning:
                     rbtnLightning.IsChecked = true;
                     break;
 
-                case LEDBarLibrary.LEDBarMsg.Mode.Marquee:
+                case LEDBarLibrary.LEDBarMsg.Mode.RGB_Marquee:
                     rbtnMarquee.IsChecked = true;
                     break;
 
@@ -143,12 +143,12 @@ namespace MysticLight_Standalone
 
         private void RbtnMarquee_Checked(object sender, RoutedEventArgs e)
         {
-            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Marquee);
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.RGB_Marquee);
         }
 
         private void RbtnLighting_Checked(object sender, RoutedEventArgs e)
         {
-            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Lighting);
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.RGB_lightning);
         }
 
         private void RbtnRandom_Checked(object sender, RoutedEventArgs e)
@@ -158,7 +158,7 @@ namespace MysticLight_Standalone
 
         private void RbtnBreathing_Checked(object sender, RoutedEventArgs e)
         {
-            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Breathing);
+            OnCheckcurrentmode(LEDBarLibrary.LEDBarMsg.Mode.Breath);
         }
     }
 }

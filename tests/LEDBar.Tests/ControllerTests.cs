@@ -54,24 +54,24 @@ namespace LEDBar.Tests
             {
                 Assert.Contains("smbus 52 E5=0A", DeviceLog.Take());
 
-                window.Receive(LEDCommand, (int)LEDBarMsg.CmdType.COLORMAP);
+                window.Receive(LEDCommand, (int)LEDBarMsg.CmdType.Color);
                 Assert.Equal(new[] { "smbus 52 E0=00", "smbus 52 E1=FF", "smbus 52 E2=00", "smbus 52 E3=3F" }, DeviceLog.Take().Skip(2));
-                window.Receive(LEDCommand, (int)LEDBarMsg.CmdType.GRADIENTCOLOR);
+                window.Receive(LEDCommand, (int)LEDBarMsg.CmdType.GradientColor);
                 Assert.Equal("smbus 52 E4=00", DeviceLog.Take().Last());
                 window.Receive(LEDCommand, (int)LEDBarMsg.CmdType.RGB_lightning);
                 Assert.Equal("smbus 52 EE=07", DeviceLog.Take().Last());
-                window.Receive(LEDCommand, (int)LEDBarMsg.CmdType.TURNOFF);
+                window.Receive(LEDCommand, (int)LEDBarMsg.CmdType.LEDBarTurnOff);
                 Assert.Equal("smbus 52 E4=00", DeviceLog.Take().Last());
-                window.Receive(LEDCommand, (int)LEDBarMsg.CmdType.CHANGELEDNUM);
+                window.Receive(LEDCommand, (int)LEDBarMsg.CmdType.DynamicColorSetting);
                 Assert.Equal(new[] { "smbus 52 20=00", "smbus 52 21=FF", "smbus 52 22=00", "smbus 52 23=3F" }, DeviceLog.Take());
                 window.Receive(LEDCommand, (int)LEDBarMsg.CmdType.INIT);
                 Assert.Equal("smbus 52 E5=0A", DeviceLog.Take().Last());
                 window.Receive(LEDCommand, 99);
                 Assert.Empty(DeviceLog.Take());
 
-                window.Receive(LEDCommand, (int)LEDBarMsg.CmdType.MCU_S_3ON);
+                window.Receive(LEDCommand, (int)LEDBarMsg.CmdType.S3ModeEnable);
                 Assert.True(LEDBarSetting.GetS3Mode());
-                window.Receive(LEDCommand, (int)LEDBarMsg.CmdType.MCU_S_3OFF);
+                window.Receive(LEDCommand, (int)LEDBarMsg.CmdType.S3ModeDisable);
                 Assert.False(LEDBarSetting.GetS3Mode());
 
                 window.Receive(LEDCommand, (int)LEDBarMsg.CmdType.LEDRemoteOff);
@@ -246,8 +246,8 @@ namespace LEDBar.Tests
                 Assert.Subset(new HashSet<string>(log), new HashSet<string>(ColourWrites(Colormap.Mode.CPUTemp, 55)));
 
                 // Off, then static colour: the mode register is not left at 0xFF, and the colour is written last.
-                board.Receive((int)LEDBarMsg.CmdType.TURNOFF, 0);
-                board.Receive((int)LEDBarMsg.CmdType.COLORMAP, 0);
+                board.Receive((int)LEDBarMsg.CmdType.LEDBarTurnOff, 0);
+                board.Receive((int)LEDBarMsg.CmdType.Color, 0);
                 log = DeviceLog.Take();
                 Assert.NotEqual("sio 12:F2=FF", log.LastOrDefault(l => l.StartsWith("sio 12:F2=")));
                 Assert.Equal(new[] { "F3", "F4", "F5" }, log.Skip(log.Count - 3).Select(l => l.Substring(7, 2)));

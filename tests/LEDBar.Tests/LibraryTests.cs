@@ -104,7 +104,7 @@ namespace LEDBar.Tests
             Assert.False(led.CheckLED_SW_TAB());
             led.EnableSWControl();
             led.SetColor(1, 2, 3);
-            led.SwitchMode(Mode.SC_Breath);
+            led.SwitchMode(Mode.Breath);
             led.SetS3Mode(true);
             led.LEDoff();
             Assert.Equal(new[] { "sio 12:F1=80", "sio 12:F3=01", "sio 12:F4=02", "sio 12:F5=03",
@@ -124,17 +124,17 @@ namespace LEDBar.Tests
         [Fact]
         public void MessageCodesConvertBothWays()
         {
-            Assert.Equal(LEDBarMsg.Mode.Breath, LEDBarMsg.Convert(LEDBarMsg.CmdType.BREATH));
-            Assert.Equal(LEDBarMsg.Mode.Marquee, LEDBarMsg.Convert(LEDBarMsg.CmdType.RGB_Marquee));
-            Assert.Equal(LEDBarMsg.CmdType.RGB_Marquee, LEDBarMsg.Convert(LEDBarMsg.Mode.Marquee));
-            Assert.Equal(LEDBarMsg.CmdType.RAINBOW, LEDBarMsg.Convert(LEDBarMsg.Mode.Rainbow));
+            Assert.Equal(LEDBarMsg.Mode.Breath, LEDBarMsg.Convert(LEDBarMsg.CmdType.Breath));
+            Assert.Equal(LEDBarMsg.Mode.RGB_Marquee, LEDBarMsg.Convert(LEDBarMsg.CmdType.RGB_Marquee));
+            Assert.Equal(LEDBarMsg.CmdType.RGB_Marquee, LEDBarMsg.Convert(LEDBarMsg.Mode.RGB_Marquee));
+            Assert.Equal(LEDBarMsg.CmdType.Rainbow, LEDBarMsg.Convert(LEDBarMsg.Mode.Rainbow));
             foreach (LEDBarMsg.CmdType cmd in new[] { LEDBarMsg.CmdType.NOISE, LEDBarMsg.CmdType.NUTC_V2, LEDBarMsg.CmdType.AURARGB, LEDBarMsg.CmdType.Pendulum })
             {
                 Assert.NotEqual(LEDBarMsg.Mode.None, LEDBarMsg.Convert(cmd));
                 Assert.Equal(cmd, LEDBarMsg.Convert(LEDBarMsg.Convert(cmd)));
             }
             Assert.Equal(LEDBarMsg.Mode.None, LEDBarMsg.Convert(LEDBarMsg.CmdType.INIT));
-            Assert.Equal(LEDBarMsg.Mode.None, LEDBarMsg.Convert(LEDBarMsg.CmdType.MCU_S_3ON));
+            Assert.Equal(LEDBarMsg.Mode.None, LEDBarMsg.Convert(LEDBarMsg.CmdType.S3ModeEnable));
             Assert.Equal(LEDBarMsg.CmdType.None, LEDBarMsg.Convert((LEDBarMsg.Mode)99));
         }
 

@@ -1,8 +1,8 @@
 namespace LEDBarLibrary.Interface
 {
     /// <summary>
-    /// Effects the drivers switch to. The SC_ names are the controller's names for the same
-    /// effects; the names after Pendulum are effects only the Renesas chips run.
+    /// Effects the drivers switch to; the names after Pendulum are effects only the Renesas chips
+    /// run.
     /// </summary>
     public enum Mode
     {
@@ -11,7 +11,7 @@ namespace LEDBarLibrary.Interface
         Breath,
         GradientColor,
         Random,
-        Ranbow,
+        Rainbow,
         RGB_Meteor_shower,
         RGB_lightning,
         RGB_Marquee,
@@ -36,12 +36,5 @@ namespace LEDBarLibrary.Interface
         SC_SweetLife,
         SC_Flash,
         SC_AuroraRGB,
-
-        SC_WEI_On = Color,
-        SC_Breath = Breath,
-        SC_Gradient = GradientColor,
-        SC_Audio = Audio,
-        SC_Rainbow = Ranbow,
-        SC_Meteor = RGB_Meteor_shower,
     }
 }
