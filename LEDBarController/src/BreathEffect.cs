@@ -21,7 +21,7 @@ namespace LEDBarController
         /// ceil(255/30) = 9, so the value reaches the 255 cap after 29 steps (9*29 = 261) and holds
         /// there for the last step of each half.
         /// </summary>
-        private int StepValue = (int)Math.Ceiling(255.0 / 30.0);
+        private int StepValue = (int)Math.Ceiling((double)MAX_LED_RED_VALUE / MAX_BREATH_CYCLE_COUNT);
 
         private const int MAX_LED_RED_VALUE = 255;
         private const int MAX_BREATH_CYCLE_COUNT = 30;

@@ -73,7 +73,7 @@ namespace LEDBarController
         {
             SystemEvents.PowerModeChanged += new PowerModeChangedEventHandler(SystemEvents_PowerModeChanged);
             SystemEvents.SessionEnding +=new SessionEndingEventHandler(SystemEvents_SessionEnding);
-            WtsAPI.WTSRegisterSessionNotification(this.Handle, 0);
+            WtsAPI.WTSRegisterSessionNotification(this.Handle, WtsAPI.NOTIFY_FOR_THIS_SESSION);
 
             LEDRemoteUtil = new LEDBarLibrary.LEDRemote.Util();
             LEDRemoteUtil.OnRemoteLED += new LEDBarLibrary.LEDRemote.Util.LEDRemote_OnRemoteLED(LEDRemoteUtil_OnRemoteLED);
@@ -242,18 +242,18 @@ namespace LEDBarController
         {
             switch (m.Msg)
             {
-                case 1195:
+                case LEDBarMsg.CmdMessageID:
                     try
                     {
                         IntPtr lpData = m.WParam;
                         int iValue = lpData.ToInt32();
                         // Values 15 and 16 also persist the remote setting and toggle the remote.
                         // They are then passed on to Receiver like any other value.
-                        if (iValue == 15)
+                        if (iValue == (int)LEDBarMsg.CmdType.LEDRemoteOn)
                         {
                             if (LEDRemoteUtil != null) { LEDBarSetting.SetLEDRemoteEnable(true); LEDRemoteUtil.EnableRemote(); }
                         }
-                        else if (iValue == 16)
+                        else if (iValue == (int)LEDBarMsg.CmdType.LEDRemoteOff)
                         {
                             if (LEDRemoteUtil != null) { LEDBarSetting.SetLEDRemoteEnable(false); LEDRemoteUtil.DisableRemote(); }
                         }
@@ -298,7 +298,7 @@ namespace LEDBarController
                         }
                     }
                     break;
-                case 537 :
+                case HidDeviceHelper.WM_DEVICECHANGE:
                     // Both detectors are woken. Each still asks its own helper whether anything
                     // actually changed before reporting.
                     if (HidDeviceHelper.IsDeviceChanged(ref m))
@@ -307,7 +307,7 @@ namespace LEDBarController
                         MonitorDetector.DeviceChanged();
                     }
                     break;
-                case 1196:
+                case HDDLEDMsg.CmdMessageID:
                     try
                     {
                         IntPtr lpData = m.WParam;

@@ -19,7 +19,7 @@ namespace MysticLight_Standalone {
     /// </summary>
     public partial class StaticLEDSetting: System.Windows.Window, System.ComponentModel.INotifyPropertyChanged {
 
-        private const int LedCommandMessage = 1195;
+        private const int LedCommandMessage = LEDBarMsg.CmdMessageID;
 
         /// <summary>
         /// One value serves as both the stored mode and the message argument, so the two cannot

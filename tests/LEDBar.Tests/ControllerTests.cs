@@ -37,7 +37,7 @@ namespace LEDBar.Tests
 
     public class ControllerTests
     {
-        const int LEDCommand = 1195;
+        const int LEDCommand = LEDBarMsg.CmdMessageID;
         const string VRHeadset = @"hid \\?\hid#vid_2833&pid_0031&mi_00#8&1#{4d1e55b2-f16f-11cf-88cb-001111000030}";
 
         [Fact]

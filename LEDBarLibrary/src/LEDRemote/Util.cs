@@ -627,7 +627,7 @@ namespace LEDBarLibrary.LEDRemote
                             }
 
                             // Mode 1 is forced here, no matter what mode the remote had before.
-                            SwitchLEDMode(1);
+                            SwitchLEDMode((int)LEDBarMsg.CmdType.Color);
                         }
                         break;
                     //to turn on the led
@@ -657,7 +657,7 @@ namespace LEDBarLibrary.LEDRemote
                             if (TryParseColor(Package.RemoteLEDColor, out Color sColor))
                             {
                                 LEDBarSetting.SetSelectedColor(sColor);
-                                SwitchLEDMode(1);
+                                SwitchLEDMode((int)LEDBarMsg.CmdType.Color);
                             }
                         }
                         break;
@@ -793,14 +793,14 @@ namespace LEDBarLibrary.LEDRemote
         /// </summary>
         private void SwitchLEDMode(int mode)
         {
-            if (mode == 12)
+            if (mode == (int)LEDBarMsg.CmdType.LEDBarTurnOff)
                 LEDBarSetting.SetLedBarEnable(false);
             else
                 LEDBarSetting.SetLedBarEnable(true);
 
             LEDBarSetting.SetMode(mode);
 
-            MsgSender.Send(1195, mode);            
+            MsgSender.Send(LEDBarMsg.CmdMessageID, mode);            
             MsgSender.PostMsgToWindow("Gaming Center", 4757, mode, 0);
         }
 
