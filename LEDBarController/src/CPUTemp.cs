@@ -98,8 +98,7 @@ namespace LEDBarController
 
         private int ReadTemp()
         {
-            int cpuTemp = 0;
-            cpuTemp = CPUTempHelper.ReadCpuTemp();
+            int cpuTemp = CPUTempHelper.ReadCpuTemp();
             // Caps at 100 because readings are used directly as a pixel column; negative readings
             // are not clamped.
             if (cpuTemp > 100) cpuTemp = 100;

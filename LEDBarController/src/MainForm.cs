@@ -167,19 +167,19 @@ namespace LEDBarController
             {
                 if (MsgSender.CheckWindowExist("Gaming Center"))
                 {                    
-                    MsgSender.PostMsgToWindow("Gaming Center", 4758, (uint)1, 0);
+                    MsgSender.PostMsgToWindow("Gaming Center", 4758, 1, 0);
                 }
                 else
                 {
                     MsgSender.LaunchWithArg(MsgSender.GamingCenterPath, "");
-                    MsgSender.PostMsgToWindow("Gaming Center", 4758, (uint)1, 0);
+                    MsgSender.PostMsgToWindow("Gaming Center", 4758, 1, 0);
                 }
             }
             else
             {
                 if (isDetected == false)
                 {
-                    MsgSender.PostMsgToWindow("Gaming Center", 4758, (uint)2, 0);
+                    MsgSender.PostMsgToWindow("Gaming Center", 4758, 2, 0);
                 }
             }
         }
@@ -245,8 +245,7 @@ namespace LEDBarController
                 case LEDBarMsg.CmdMessageID:
                     try
                     {
-                        IntPtr lpData = m.WParam;
-                        int iValue = lpData.ToInt32();
+                        int iValue = m.WParam.ToInt32();
                         // Values 15 and 16 also persist the remote setting and toggle the remote.
                         // They are then passed on to Receiver like any other value.
                         if (iValue == (int)LEDBarMsg.CmdType.LEDRemoteOn)
@@ -266,8 +265,7 @@ namespace LEDBarController
                 // wParam 1 reconnects everything and 2 releases it. Other values do nothing.
                 case 689 :
                     {
-                        IntPtr lpData = m.WParam;
-                        int iValue = lpData.ToInt32();
+                        int iValue = m.WParam.ToInt32();
                         if (iValue == 1)
                         {
                             // Connected must be set here so later PowerModeChanged resume events
@@ -310,8 +308,7 @@ namespace LEDBarController
                 case HDDLEDMsg.CmdMessageID:
                     try
                     {
-                        IntPtr lpData = m.WParam;
-                        int iValue = lpData.ToInt32();
+                        int iValue = m.WParam.ToInt32();
 
                         Receiver_HDD.Receive(iValue);
                     }
@@ -322,8 +319,7 @@ namespace LEDBarController
                     break;
                 case WM_POWERBROADCAST:
                     {
-                        IntPtr lpData = m.WParam;
-                        int iValue = lpData.ToInt32();
+                        int iValue = m.WParam.ToInt32();
                         switch(iValue)
                         {
                             // This path and PowerModeChanged can both fire for one wake, so

@@ -216,22 +216,12 @@ namespace LEDBarLibrary
 					// "...VEN_10DE&DEV_1234&SUBSYS_ABCD5678..." this gives VID "10DE", DID "1234",
 					// SSID "ABCD" and SVID "5678". An id without SUBSYS_ gives IndexOf of -1, so
 					// the cut starts near the front, or throws if the string is too short.
-					string tmpVID = tmpVGA.PNPDeviceID.Substring(tmpVGA.PNPDeviceID.IndexOf("VEN_") + 4, 4);
-					string tmpDID = tmpVGA.PNPDeviceID.Substring(tmpVGA.PNPDeviceID.IndexOf("DEV_") + 4, 4);
-					string tmpSSID = tmpVGA.PNPDeviceID.Substring(tmpVGA.PNPDeviceID.IndexOf("SUBSYS_") + 7, 8).Substring(0, 4);
-					string tmpSVID = tmpVGA.PNPDeviceID.Substring(tmpVGA.PNPDeviceID.IndexOf("SUBSYS_") + 7, 8).Substring(4, 4);
-
-					tmpVGA.VID = tmpVID;
-					tmpVGA.DID = tmpDID;
-					tmpVGA.SSID = tmpSSID;
-					tmpVGA.SVID = tmpSVID;
+					tmpVGA.VID = tmpVGA.PNPDeviceID.Substring(tmpVGA.PNPDeviceID.IndexOf("VEN_") + 4, 4);
+					tmpVGA.DID = tmpVGA.PNPDeviceID.Substring(tmpVGA.PNPDeviceID.IndexOf("DEV_") + 4, 4);
+					tmpVGA.SSID = tmpVGA.PNPDeviceID.Substring(tmpVGA.PNPDeviceID.IndexOf("SUBSYS_") + 7, 8).Substring(0, 4);
+					tmpVGA.SVID = tmpVGA.PNPDeviceID.Substring(tmpVGA.PNPDeviceID.IndexOf("SUBSYS_") + 7, 8).Substring(4, 4);
 
 					List_WMI_VGA.Add(tmpVGA);
-				}
-				// WMI may return no controllers; the list is then left empty.
-				if (List_WMI_VGA.Count > 0)
-				{
-					string tmpAMD = List_WMI_VGA[0].Name.Replace("AMD Radeon (TM) ", "");
 				}
 			}
 			catch (ManagementException)

@@ -132,8 +132,6 @@ namespace LEDBarLibrary
         /// </summary>
         private static LEDType FindLEDType()
         {
-            LEDType result = LEDType.None;
-
             try
             {
                 if(!string.IsNullOrEmpty(ModelName))
@@ -142,8 +140,7 @@ namespace LEDBarLibrary
                     {
                         if (ModelName.Contains(kv.Key))
                         {
-                            result = kv.Value;
-                            return result;
+                            return kv.Value;
                         }
                     }
                 }               

@@ -79,9 +79,9 @@ namespace LEDBarLibrary
 			// The value 0xE0 here is used as an "all LEDs" marker, not as an LED index.
 			if (ledNumber == 0xE0) //for all LED
 			{
-				SMbusUtility.WriteByte(MCU_ID, 0xE0, (uint)setColor.R);
-				SMbusUtility.WriteByte(MCU_ID, 0xE1, (uint)setColor.G);
-				SMbusUtility.WriteByte(MCU_ID, 0xE2, (uint)setColor.B);
+				SMbusUtility.WriteByte(MCU_ID, 0xE0, setColor.R);
+				SMbusUtility.WriteByte(MCU_ID, 0xE1, setColor.G);
+				SMbusUtility.WriteByte(MCU_ID, 0xE2, setColor.B);
 				SMbusUtility.WriteByte(MCU_ID, 0xE3, 0x3F);
 				return;
 			}
@@ -94,9 +94,9 @@ namespace LEDBarLibrary
 			var addr_B = begAddr + 0x00 + 2;
 			var addr_EN = begAddr + 0x03;
 
-			SMbusUtility.WriteByte(MCU_ID, (uint)addr_R, (uint)setColor.R);
-			SMbusUtility.WriteByte(MCU_ID, (uint)addr_G, (uint)setColor.G);
-			SMbusUtility.WriteByte(MCU_ID, (uint)addr_B, (uint)setColor.B);
+			SMbusUtility.WriteByte(MCU_ID, (uint)addr_R, setColor.R);
+			SMbusUtility.WriteByte(MCU_ID, (uint)addr_G, setColor.G);
+			SMbusUtility.WriteByte(MCU_ID, (uint)addr_B, setColor.B);
 			SMbusUtility.WriteByte(MCU_ID, (uint)addr_EN, 0x3F);
 		}
 

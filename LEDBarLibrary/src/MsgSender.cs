@@ -40,11 +40,6 @@ namespace LEDBarLibrary
             return hWnd != IntPtr.Zero && PostMessage(hWnd, msg, (IntPtr)wParam, (IntPtr)lParam);
         }
 
-        public static bool PostMsgToWindow(string title, int msg, uint wParam, int lParam)
-        {
-            return PostMsgToWindow(title, msg, (int)wParam, lParam);
-        }
-
         public static bool CheckWindowExist(string title)
         {
             return FindWindow(null, title) != IntPtr.Zero;

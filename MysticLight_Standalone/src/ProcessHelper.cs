@@ -84,8 +84,7 @@ namespace MysticLight_Standalone
 
             // Redirection is turned off on this thread before cmd starts, so a 32-bit process gets
             // the real System32 cmd.exe. It is restored only after cmd exits.
-            bool ret = Wow64DisableWow64FsRedirection(ref OldValue);
-            if (ret)
+            if (Wow64DisableWow64FsRedirection(ref OldValue))
             {
                 using (var p = new Process())
                 {
@@ -107,7 +106,7 @@ namespace MysticLight_Standalone
                     p.WaitForExit();
                     p.StandardInput.Close();
                     p.StandardOutput.Close();
-                    bool ret0 = Wow64RevertWow64FsRedirection(OldValue);
+                    Wow64RevertWow64FsRedirection(OldValue);
                 }
             }
           

@@ -199,8 +199,7 @@ namespace MysticLight_Standalone {
 
         private void OnInitialized(object sender, EventArgs e)
         {
-            var app=Application.Current;
-            var window = app.MainWindow;
+            var window = Application.Current.MainWindow;
             // The window is placed beside the main window and slides 100 px left. With a main Left
             // of 500, Left is 201 and the animation runs from 301 to 201.
             Left = window.Left - 299;
@@ -231,8 +230,7 @@ namespace MysticLight_Standalone {
             {
                 return;
             }
-            SolidColorBrush brush = (SolidColorBrush)new BrushConverter().ConvertFromString(Static_picker.SelectedColour.ToString());
-            SelectedColor.Ledcolor = brush;
+            SelectedColor.Ledcolor = (SolidColorBrush)new BrushConverter().ConvertFromString(Static_picker.SelectedColour.ToString());
         }
     }
 

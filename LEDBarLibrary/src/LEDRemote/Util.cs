@@ -383,9 +383,7 @@ namespace LEDBarLibrary.LEDRemote
             if (isCanBeRemoted)
             {
                 int MSG = Package.AnalysisMessage_TCP(data);
-                string str = Package.rdata;
-
-                Console.WriteLine(str);
+                Console.WriteLine(Package.rdata);
 
                 // Any traffic counts as activity and pushes the next liveness probe 10 seconds
                 // further out.
@@ -715,14 +713,11 @@ namespace LEDBarLibrary.LEDRemote
                         break;
 
                     case (int)Package.Message.ConnectRemoteByCode:
-                        int colorBarCode = GetColorBarIndex();
-                        string colorDataCode = GetColorData();
-
                         if (Package.CheckDevicePaired())
                         {
                             // These two messages just switch the client static flag:
                             // ConnectRemoteByCode turns it off, ClientAbleOrDisableRemote turns it
-                            // on. The colour values read beforehand are not used.
+                            // on.
                             LEDBarSetting.SetClientLEDStaticEnable(false);
                         }
 
@@ -730,9 +725,6 @@ namespace LEDBarLibrary.LEDRemote
                         break;
 
                     case (int)Package.Message.ClientAbleOrDisableRemote:
-
-                        int colorBarRemote = GetColorBarIndex();
-                        string colorDataRemote = GetColorData();
 
                         if (Package.CheckDevicePaired())
                         {
@@ -763,10 +755,9 @@ namespace LEDBarLibrary.LEDRemote
                 int MSG = Package.AnalysisMessage_UDP(data);
 
                 IPEndPoint client = (IPEndPoint)remoteEndpoint;
-                string remoteIPString = client.Address.ToString();
                 // The reply goes to the sender's IP on fixed port 8060, not to the source port the
                 // broadcast came from.
-                IPEndPoint ep = new IPEndPoint(IPAddress.Parse(remoteIPString), 8060);
+                IPEndPoint ep = new IPEndPoint(client.Address, 8060);
                 byte[] sData;
 
                 switch (MSG)
@@ -915,18 +906,14 @@ namespace LEDBarLibrary.LEDRemote
         {
             string str = command + "\n" + pcID + "\n" + LEDtype + "\n" + msg + "\n";
 
-            byte[] Data = Encoding.UTF8.GetBytes(str);
-
-            return Data;
+            return Encoding.UTF8.GetBytes(str);
         }
 
         private byte[] SendFormat(string command, string pcID, string LEDtype, string msg, string LEDEnable)
         {
             string str = command + "\n" + pcID + "\n" + LEDtype + "\n" + msg + "\n" + LEDEnable + "\n";
 
-            byte[] Data = Encoding.UTF8.GetBytes(str);
-
-            return Data;
+            return Encoding.UTF8.GetBytes(str);
         }
 
 
@@ -952,9 +939,7 @@ namespace LEDBarLibrary.LEDRemote
                         + staticEnable + "\n"
                         + LEDBarSetting.GetLedNum().ToString() + "\n";
 
-            byte[] Data = Encoding.UTF8.GetBytes(str);
-
-            return Data;
+            return Encoding.UTF8.GetBytes(str);
         }
 
         /// <summary>
@@ -964,9 +949,7 @@ namespace LEDBarLibrary.LEDRemote
         {
             string str = command + "\n" + pcID + "\n" + LEDtype + "\n";
 
-            byte[] Data = Encoding.UTF8.GetBytes(str);
-
-            return Data;
+            return Encoding.UTF8.GetBytes(str);
         }
     }
 }
