@@ -87,7 +87,7 @@ namespace LEDBarController
             VRDetector.OnDetected += new VRDetector.dlg_Detected(VRDetector_OnDetected);
             VRDetector.Start();
 
-            MonitorDeviceHelper.RegisterHidNotification(this.Handle);
+            MonitorDeviceHelper.RegisterMonitorNotification(this.Handle);
 
             MonitorDetector.OnStartupDetected += MonitorDetector_OnStartupDetected;
             MonitorDetector.OnDetected += MonitorDetector_OnDetected;
@@ -357,7 +357,7 @@ namespace LEDBarController
                 LEDRemoteUtil.OnRemoteLED -= LEDRemoteUtil_OnRemoteLED;
 
                 HidDeviceHelper.UnregisterHidNotification(this.Handle);
-                MonitorDeviceHelper.UnregisterHidNotification(this.Handle);
+                MonitorDeviceHelper.UnregisterMonitorNotification(this.Handle);
             }
             catch
             {

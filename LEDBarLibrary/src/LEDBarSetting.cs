@@ -112,14 +112,14 @@ namespace LEDBarLibrary
         /// </summary>
         public static int GetLedNum()
         {
-            int isEnable = 0;
+            int ledNum = 0;
             try
             {
-                isEnable = Convert.ToInt32(GetKeyValue(MCULednumber));
+                ledNum = Convert.ToInt32(GetKeyValue(MCULednumber));
             }
             catch
             { }
-            return isEnable;
+            return ledNum;
         }
 
         public static bool GetLedSelectAll()

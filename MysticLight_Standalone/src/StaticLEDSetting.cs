@@ -78,7 +78,7 @@ namespace MysticLight_Standalone {
             // Registered with handledEventsToo set to true, so the colour is saved and sent even
             // when the slider has already marked the mouse-up as handled. A plain event
             // subscription would miss those releases.
-            Static_picker.AddHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(Single_picker_MouseLeftButtonUp), true);
+            Static_picker.AddHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(Static_picker_MouseLeftButtonUp), true);
 
             Color currentColor;
             // Ledcolor is only assigned when no saved colour exists. With a saved colour, only the
@@ -165,7 +165,7 @@ namespace MysticLight_Standalone {
             task.Start();
         }
 
-        private void Single_picker_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void Static_picker_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             //Synchronize the UI color to the mainwindow
             LEDBarSetting.SetSelectedColor(Static_picker.SelectedColour);
@@ -182,8 +182,8 @@ namespace MysticLight_Standalone {
             if (LedNumColor.Count> 0) {
                 foreach (KeyValuePair<string, string> pair in LEDBarSetting.LEDNumList)
                 {
-                    int keypair = Convert.ToInt32(pair.Key)-1;
-                    LedNumColor[keypair].Ledcolor = (SolidColorBrush)new BrushConverter().ConvertFromString(pair.Value);
+                    int index = Convert.ToInt32(pair.Key)-1;
+                    LedNumColor[index].Ledcolor = (SolidColorBrush)new BrushConverter().ConvertFromString(pair.Value);
                 }}
             else
             {

@@ -11,12 +11,12 @@ namespace LEDBarController.Helper
 
         private static IntPtr NotificationHandle = IntPtr.Zero;
 
-        public static void RegisterHidNotification(IntPtr hWnd)
+        public static void RegisterMonitorNotification(IntPtr hWnd)
         {
             NotificationHandle = HidDeviceHelper.RegisterNotification(hWnd, MonitorGuid);
         }
 
-        public static void UnregisterHidNotification(IntPtr hWnd)
+        public static void UnregisterMonitorNotification(IntPtr hWnd)
         {
             HidDeviceHelper.UnregisterNotification(NotificationHandle);
             NotificationHandle = IntPtr.Zero;

@@ -9,7 +9,7 @@ namespace MysticLight_Standalone.Helper
         /// Reading clamps the stored index into 0..Count-1 and saves it; an empty list gives 0, so
         /// every accessor below then throws.
         /// </summary>
-        public int CurrnetIndex
+        public int CurrentIndex
         {
             set { _currentIndex = value; }
             get
@@ -31,7 +31,7 @@ namespace MysticLight_Standalone.Helper
             get
             {
                 _currentIndex++;
-                return this[CurrnetIndex];
+                return this[CurrentIndex];
             }
         }
         public T MovePrevious
@@ -39,7 +39,7 @@ namespace MysticLight_Standalone.Helper
             get
             {
                 _currentIndex--;
-                return this[CurrnetIndex];
+                return this[CurrentIndex];
             }
         }
 
@@ -47,7 +47,7 @@ namespace MysticLight_Standalone.Helper
         {
             get
             {
-                return this[CurrnetIndex];
+                return this[CurrentIndex];
             }
         }
     }
